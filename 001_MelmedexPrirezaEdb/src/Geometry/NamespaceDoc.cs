@@ -1,0 +1,9 @@
+namespace Melmedex.Prireza.Edb.Geometry
+{
+    /// <summary>
+    /// Empty placeholder class.
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}
