@@ -4,7 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using Melmedex.Prireza.CoreDotNet.Util;
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.Edb.Utility;
 using Melmedex.Prireza.Edb.Geometry;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.Edb.Definition;
 using Melmedex.Prireza.Edb.Utility;
-using Melmedex.Prireza.Edb.Extensions;
-using Melmedex.Prireza.Edb.Padstack;
 
 namespace Melmedex.Prireza.Edb.Cell
 {

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Melmedex.Prireza.Edb.Block;
 using Melmedex.Prireza.CoreDotNet.Util;
 using Melmedex.Prireza.Edb.Definition;
-using Melmedex.Prireza.Edb.Extensions;
-using Melmedex.Prireza.Edb.Padstack;
-using Melmedex.Prireza.Edb.Polygon;
-using Melmedex.Prireza.Edb.Primitive;
 using Melmedex.Prireza.Edb.Utility;
 
 namespace Melmedex.Prireza.Edb.Cell

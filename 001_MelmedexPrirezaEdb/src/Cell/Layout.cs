@@ -1,4 +1,4 @@
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.CoreDotNet.Util;
 using Melmedex.Prireza.Edb.Cell.Hierarchy;
 using Melmedex.Prireza.Edb.Cell.Primitive;
@@ -169,7 +169,7 @@ namespace Melmedex.Prireza.Edb.Cell
         /// Passes is_pins straight to the native pins flag, so false gives vias and true gives
         /// pins. A null or empty list returns false without a native call.
         /// </summary>
-        public bool ConvertPrimitivestoVias(IList<Cell.Primitive.Primitive> primitives, bool is_pins = false)
+        public bool ConvertPrimitivestoVias(IList<Primitive.Primitive> primitives, bool is_pins = false)
         {
             IntPtr[] primArray = null;
             if (primitives == null || primitives.Count() <= 0)
@@ -179,7 +179,7 @@ namespace Melmedex.Prireza.Edb.Cell
             }
             primArray = new IntPtr[primitives.Count()];
             int index = 0;
-            foreach (Cell.Primitive.Primitive primitive in primitives)
+            foreach (Primitive.Primitive primitive in primitives)
             {
                 // Null primitives become zero handles, which keeps array positions aligned with
                 // the input list.

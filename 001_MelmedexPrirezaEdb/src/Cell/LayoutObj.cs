@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.CoreDotNet.Util;
 using Melmedex.Prireza.Edb.Utility;
 

@@ -4,7 +4,8 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Melmedex.Prireza.Edb.Cell;
 using Melmedex.Prireza.Edb.Utility;
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using Melmedex.Prireza.CoreDotNet;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.CoreDotNet.Util;
 
 namespace Melmedex.Prireza.Edb.Definition

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Melmedex.Prireza.Edb.Utility;
 using Melmedex.Prireza.CoreDotNet.Util;
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 namespace Melmedex.Prireza.Edb.Definition
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Melmedex.Prireza.Edb.Utility;
-using ERR = Melmedex.Prireza.SimSetupData.Ports.ErrorReporting;
 using System.Runtime.InteropServices;
 
 namespace Melmedex.Prireza.Edb.Definition

@@ -1,4 +1,5 @@
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using Melmedex.Prireza.CoreDotNet;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.CoreDotNet.Util;
 using Melmedex.Prireza.Edb.Utility;
 using System;

@@ -3,7 +3,6 @@ using Melmedex.Prireza.Edb.Utility;
 using System.Collections.Generic;
 using Melmedex.Prireza.CoreDotNet;
 using Melmedex.Prireza.CoreDotNet.Util;
-using ERR = Melmedex.Prireza.SimSetupData.Ports.ErrorReporting;
 using System.Runtime.InteropServices;
 
 namespace Melmedex.Prireza.Edb.Definition

@@ -57,7 +57,7 @@ namespace Melmedex.Prireza.Edb.LayoutInstance
         /// <summary>
         /// Takes ownership of a native collection and reads its begin and end iterators from it.
         /// </summary>
-        internal LayoutObjInstanceCollection(IntPtr col, ILayerReadOnly layer, IList<Net> nets) : base(col)
+        internal LayoutObjInstanceCollection(IntPtr col, ILayerReadOnly layer = null, IList<Net> nets = null) : base(col)
         {
             LayoutObjInstanceIteratorHelper.EDBLayoutObjInstanceCollection_BeginEnd(col, ref mBegin, ref mEnd);
             mLayerFilter = layer;

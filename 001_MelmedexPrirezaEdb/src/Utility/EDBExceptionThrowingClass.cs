@@ -100,6 +100,14 @@ namespace Melmedex.Prireza.Edb.Utility
             return value;
         }
 
+        /// <summary>
+        /// Error filtering for a value and one object to protect from GC
+        /// </summary>
+        internal static T HandleErrors<T>(T value, object objToKeepAlive)
+        {
+            return HandleErrors(value, new List<object> { objToKeepAlive });
+        }
+
         internal static void KeepAlive(IList<object> objsToKeepAlive)
         {
             if (objsToKeepAlive != null)

@@ -4,7 +4,6 @@ using System.Linq;
 using Melmedex.Prireza.SimSetupData.Data;
 using Melmedex.Prireza.SimSetupData.Data.Nexxim;
 using Melmedex.Prireza.SimSetupData.Data.SIwave;
-using Melmedex.Prireza.SimSetupData.Data.Common;
 using Melmedex.Prireza.SimSetupData.IO;
 using Melmedex.Prireza.SimSetupData.Util;
 
@@ -33,7 +32,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // A setup info with an empty name, or with a type other than the SIwave setup type, is
             // ignored. The object is still built but reports IsNull.
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kSIWSimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kSIwave)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -111,7 +110,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // leaves the field null.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kSIWDCIRSimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kSIwaveDCIR)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -183,7 +182,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // already thrown in the base constructor.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kLNASimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kLNA)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -253,7 +252,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // Accepts only setup info of the transient type with a non-empty name.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kTransientSimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kTransient)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -323,7 +322,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // Accepts only setup info of the QEye type with a non-empty name.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kQEyeSimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kQEye)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -393,7 +392,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // Accepts only setup info of the VEye type with a non-empty name.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kVEyeSimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kVEye)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -463,7 +462,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // Accepts only setup info of the AMI type with a non-empty name.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kAMISimSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kAMI)
             {
                 SimSetupInfo = simSetupInfo;
             }
@@ -533,7 +532,7 @@ namespace Melmedex.Prireza.Edb.Utility
             // Accepts only setup info of the base-options type with a non-empty name.
             SimSetupInfo = null;
             if (simSetupInfo != null && simSetupInfo.Name != "" &&
-                simSetupInfo.SimSetupType == TSimSetupType.kBaseOptionsSetup)
+                simSetupInfo.SimSetupType == TSimSetupType.kAnalysisOption)
             {
                 SimSetupInfo = simSetupInfo;
             }

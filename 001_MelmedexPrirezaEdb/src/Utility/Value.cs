@@ -202,7 +202,7 @@ namespace Melmedex.Prireza.Edb.Utility
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public IntPtr GetValueHandle(VariableServer variableServer)
+        public IntPtr GetValueHandle(VariableServer variableServer = null)
         {
             if (IsDouble())
             {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.Edb.Geometry;
 using Melmedex.Prireza.Edb.Utility;
 

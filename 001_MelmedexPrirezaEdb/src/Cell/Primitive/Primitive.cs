@@ -147,7 +147,7 @@ namespace Melmedex.Prireza.Edb.Cell.Primitive
             // Layer.Create picks the concrete layer wrapper for the handle, so the returned
             // read-only view may be a subclass.
             IntPtr hLyr = EDBPrimitive_GetLayer(EDBHandle);
-            Layer layer = Layer.Create(hLyr);
+            ILayerReadOnly layer = Layer.Create(hLyr);
             return EDBExceptionThrowingClass.HandleErrors(layer);
         }
 

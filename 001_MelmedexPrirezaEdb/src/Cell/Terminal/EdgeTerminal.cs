@@ -1,6 +1,6 @@
 namespace Melmedex.Prireza.Edb.Cell.Terminal
 {
-	using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+	using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 	using Melmedex.Prireza.Edb.Utility;
 	using System;
 	using System.Collections.Generic;

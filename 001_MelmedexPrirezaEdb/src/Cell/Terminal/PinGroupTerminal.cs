@@ -1,4 +1,4 @@
-using Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
+using static Melmedex.Prireza.CoreDotNet.ReturnValueCapturer;
 using Melmedex.Prireza.CoreDotNet.Util;
 using Melmedex.Prireza.Edb.Cell.Hierarchy;
 using Melmedex.Prireza.Edb.Utility;
