@@ -509,6 +509,34 @@ Obj* get_value(Obj* o, const std::string& key, const std::string& dflt)
 
 double value_num(Obj* o, const std::string& key) { return eval_or_zero(o->str(key), variable_server(o)); }
 
+// ---------------------------------------------------------------- product properties
+
+static std::string pp_key(int32_t product, int32_t attr) { return "PP:" + std::to_string(product) + ":" + std::to_string(attr); }
+
+void set_product_prop(Obj* o, int32_t product, int32_t attr, const std::string& text, int32_t type)
+{
+    o->s[pp_key(product, attr)] = text;
+    o->d[pp_key(product, attr)] = type;
+}
+
+bool get_product_prop(Obj* o, int32_t product, int32_t attr, std::string& text, int32_t* type)
+{
+    auto it = o->s.find(pp_key(product, attr));
+    if (it == o->s.end()) return false;
+    text = it->second;
+    if (type) *type = (int32_t)o->num(pp_key(product, attr));
+    return true;
+}
+
+std::vector<int64_t> product_prop_ids(Obj* o, int32_t product)
+{
+    std::vector<int64_t> ids;
+    std::string prefix = "PP:" + std::to_string(product) + ":";
+    for (auto& [key, text] : o->s)
+        if (key.compare(0, prefix.size(), prefix) == 0) ids.push_back(std::stoll(key.substr(prefix.size())));
+    return ids;
+}
+
 // ---------------------------------------------------------------- save and load
 
 static const char* kDbFile = "edb.def";

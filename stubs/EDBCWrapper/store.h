@@ -90,6 +90,16 @@ void set_value(Obj* o, const std::string& key, void* hValue);
 Obj* get_value(Obj* o, const std::string& key, const std::string& dflt = "0");
 double value_num(Obj* o, const std::string& key);   // the stored Value evaluated in o's context
 
+// Product properties (database, cell, layout objects, definitions): text with its base type (0 int, 1 double,
+// 2 string).
+void set_product_prop(Obj* o, int32_t product, int32_t attr, const std::string& text, int32_t type = 2);
+bool get_product_prop(Obj* o, int32_t product, int32_t attr, std::string& text, int32_t* type = nullptr);
+std::vector<int64_t> product_prop_ids(Obj* o, int32_t product);
+
+// Cross-area: each is defined by the area file named.
+Obj* layout_of_cell(Obj* cell);                                      // cell.cpp
+Obj* layout_layer(Obj* layout, const std::string& name);            // layers.cpp
+
 // Save and load of a whole database
 bool save_database(Obj* db, const std::string& folder);
 Obj* load_database(const std::string& folder);
@@ -104,4 +114,4 @@ Obj* load_database(const std::string& folder);
 #define GET_REF(fn, kind_, key) EXPORT void* fn(void* h) { LOCK; Obj* o = need(h, #fn, kind_); return o ? o->ref(key) : nullptr; }
 #define SET_REF(fn, R, kind_, key) EXPORT R fn(void* h, void* x) { LOCK; Obj* o = need(h, #fn, kind_); if (!o) return (R)0; o->r[key] = live(x); return (R)1; }
 #define DELETE_FN(fn) EXPORT void fn(void* h) { LOCK; if (Obj* o = live(h)) kill(o); }
-#define IS_SAME(fn) EXPORT bool fn(void* a, void* b) { LOCK; return need(a, #fn) && a == b; }
+#define IS_SAME(fn, R) EXPORT R fn(void* a, void* b) { LOCK; return need(a, #fn) && a == b; }

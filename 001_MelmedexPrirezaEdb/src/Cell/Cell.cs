@@ -333,7 +333,7 @@ namespace Melmedex.Prireza.Edb.Cell
             if (simulationSetup.IsNull())
                 return EDBExceptionThrowingClass.HandleErrors(false);
 
-            return EDBExceptionThrowingClass.HandleErrors(EDBCell_AddSimulationSetup(EDBHandle, simulationSetup.GetName(), simulationSetup.GetType(), simulationSetup.ToString()));
+            return EDBExceptionThrowingClass.HandleErrors(EDBCell_AddSimulationSetup(EDBHandle, simulationSetup.GetName(), simulationSetup.GetType(), simulationSetup.ToXML()));
         }
 
         public bool DeleteSimulationSetup(string name) => EDBExceptionThrowingClass.HandleErrors(EDBCell_DeleteSimulationSetup(EDBHandle, name));

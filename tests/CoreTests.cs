@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Melmedex.Prireza.Edb;
+using Melmedex.Prireza.Edb.Cell;
+using Melmedex.Prireza.Edb.Utility;
+using Melmedex.Prireza.SimSetupData.Data;
+using Melmedex.Prireza.SimSetupData.Data.SIwave;
+using Xunit;
+
+namespace Melmedex.Prireza.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void DatabaseSavesOpensCopiesAndDeletes()
+        {
+            string copyFolder = Path.Combine(Path.GetTempPath(), "edbtest-" + Guid.NewGuid().ToString("N"));
+            string folder;
+            using (var t = new TestDb("main"))
+            {
+                folder = t.Folder;
+                Assert.True(Directory.Exists(t.Folder));
+                Cell.Create(t.Db, CellType.FootprintCell, "fp");
+                t.Db.SetSource("src");
+                t.Db.SetProductProperty(ProductId.Designer, 7, "seven");
+                Assert.Equal(t.Folder, t.Db.GetDirectory());
+                Assert.True(t.Db.Save());
+                Assert.True(t.Db.SaveAs(copyFolder));
+                Assert.Equal(copyFolder, t.Db.GetDirectory());
+            }
+            Assert.False(Directory.Exists(folder));
+
+            Database db = Database.Open(copyFolder, true);
+            Assert.True(db.IsReadOnly());
+            Assert.Equal(new[] { "main" }, db.CircuitCells.Select(c => c.GetName()));
+            Assert.Equal(new[] { "fp" }, db.FootprintCells.Select(c => c.GetName()));
+            Assert.Equal("src", db.GetSource());
+            Assert.True(db.GetProductProperty(ProductId.Designer, 7, out string prop));
+            Assert.Equal("seven", prop);
+            Assert.Equal(new[] { 7 }, db.GetProductPropertyIds(ProductId.Designer));
+            Assert.True(Database.FindById(db.GetId()).IsSameAs(db));
+            Assert.True(Database.Attach((ulong)db.EDBHandle.ToInt64()).IsSameAs(db));
+            Assert.True(db.Close());
+            Assert.True(Database.Delete(copyFolder));
+            Assert.False(Directory.Exists(copyFolder));
+        }
+
+        [Fact]
+        public void ActiveDatabaseAndCommand()
+        {
+            using var t = new TestDb("first");
+            Database.SetActiveDatabase(t.Db);
+            Assert.True(Database.GetActiveDatabase().IsSameAs(t.Db));
+            var command = new Command();
+            Layout seen = null;
+            command.Execute(cmd => seen = cmd.GetActiveLayout());
+            Assert.True(seen.GetCell().GetName() == "first");
+            Assert.True(command.GetActiveDatabase().IsSameAs(t.Db));
+        }
+
+        [Fact]
+        public void CopyCellsGivesFreeNamesAndSkipsEmptyInput()
+        {
+            using var t = new TestDb("a");
+            t.Cell.GetVariableServer().AddVariable("w", new Value("1mm"));
+            var copies = t.Db.CopyCells(new List<Cell> { t.Cell });
+            Assert.Single(copies);
+            Assert.NotEqual("a", copies[0].GetName());
+            Assert.True(copies[0].GetVariableServer().GetVariableValue("w", out Value w));
+            Assert.Equal(0.001, w.ToDouble(), 12);
+            Assert.Null(t.Db.CopyCells(new List<Cell>()));
+            Assert.Null(t.Db.CopyCells(null));
+            Assert.Equal(2, t.Db.TopCircuitCells.Count());
+        }
+
+        [Fact]
+        public void NativeErrorsSurfaceAsExceptions()
+        {
+            using var t = new TestDb("dup");
+            Assert.Throws<EDBErrorException>(() => Cell.Create(t.Db, CellType.CircuitCell, ""));
+            var ex = Assert.Throws<EDBErrorException>(() => Cell.Create(t.Db, CellType.CircuitCell, "dup"));
+            Assert.Contains("dup", ex.Message);
+            Cell gone = Cell.Create(t.Db, CellType.CircuitCell, "gone");
+            Assert.True(gone.Delete());
+            Assert.Throws<EDBErrorException>(() => gone.GetName());
+            string empty = Path.Combine(Path.GetTempPath(), "edbtest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(empty);
+            Assert.Throws<EDBErrorException>(() => Database.Open(empty, false));
+            Directory.Delete(empty);
+        }
+
+        [Fact]
+        public void RaisedThrowSeverityLogsInsteadOfThrowing()
+        {
+            using var t = new TestDb();
+            var logged = new List<string>();
+            var stacks = new List<string>();
+            ErrorManager.ThrowSeverity = Severity.Fatal;
+            ErrorManager.Logger = (s, m) => logged.Add(s + ":" + m);
+            ErrorManager.LoggerWithStack = (s, m, st) => stacks.Add(st);
+            ErrorManager.DisableLoggedErrorDialog();
+            try
+            {
+                Cell cell = Cell.Create(t.Db, CellType.CircuitCell, "");
+                Assert.True(cell.IsNull());
+                Assert.Single(logged);
+                Assert.StartsWith("Error:", logged[0]);
+                Assert.Single(stacks);
+            }
+            finally
+            {
+                ErrorManager.ThrowSeverity = Severity.Error;
+                ErrorManager.Logger = null;
+                ErrorManager.LoggerWithStack = null;
+                ErrorManager.EnableLoggedErrorDialog();
+            }
+        }
+
+        [Fact]
+        public void CellPropertiesAndSettingsComeBack()
+        {
+            using var t = new TestDb("c");
+            Assert.Equal(t.Cell.EDBHandle, Cell.FindByName(t.Db, CellType.CircuitCell, "c").EDBHandle);
+            Assert.True(Cell.FindById(t.Db, CellType.CircuitCell, -5).IsNull());
+            Assert.True(Cell.FindByName(t.Db, CellType.FootprintCell, "c").IsNull());
+            Assert.True(t.Cell.SetName("renamed"));
+            Assert.Equal("renamed", t.Cell.GetName());
+            t.Cell.SetBlackBox(true);
+            t.Cell.SetSuppressPads(true);
+            t.Cell.SetDesignMode(2);
+            Assert.True(t.Cell.IsBlackBox() && t.Cell.GetSuppressPads() && !t.Cell.GetAntiPadsAlwaysOn());
+            Assert.False(t.Cell.IsFootprint() || t.Cell.IsSymbolicFootprint());
+            Assert.Equal(2, t.Cell.GetDesignMode());
+            Assert.True(t.Cell.GetDatabase().IsSameAs(t.Db));
+            Assert.Equal("renamed", t.Cell.GetFlattenedLayout().GetCell().GetName());
+            t.Cell.SetTemperatureSettings(new TemperatureSettings(true, false, new Value("25cel")));
+            TemperatureSettings temp = t.Cell.GetTemperatureSettings();
+            Assert.True(temp.IncludeTempDependence);
+            Assert.Equal("25cel", temp.Temperature.ToString());
+            HFSSExtentInfo info = t.Cell.GetHFSSExtentInfo();
+            info.AirBoxHorizontalExtent = new Tuple<double, bool>(0.25, false);
+            info.OperatingFreq = new Value("5GHz");
+            t.Cell.SetHFSSExtentInfo(info);
+            HFSSExtentInfo back = t.Cell.GetHFSSExtentInfo();
+            Assert.Equal(new Tuple<double, bool>(0.25, false), back.AirBoxHorizontalExtent);
+            Assert.Equal(5e9, back.OperatingFreq.ToDouble());
+        }
+
+        [Fact]
+        public void SimulationSetupsRoundTripOnACell()
+        {
+            using var t = new TestDb();
+            var hfss = new HFSSSimulationSetup(new SimSetupInfo<HFSSSimulationSettings> { Name = "h1" });
+            hfss.GetSimSetupInfo().SimulationSettings.Enabled = false;
+            var dcir = new SIWaveDCIRSimulationSetup(new SimSetupInfo<SIWDCIRSimulationSettings> { Name = "d1" });
+            Assert.True(t.Cell.AddSimulationSetup(hfss));
+            Assert.True(t.Cell.AddSimulationSetup(dcir));
+            var setups = t.Cell.SimulationSetups.ToList();
+            Assert.Equal(new[] { "h1", "d1" }, setups.Select(s => s.GetName()));
+            Assert.Equal(new[] { SimulationSetupType.kHFSS, SimulationSetupType.kSIWaveDCIR }, setups.Select(s => s.GetType()));
+            Assert.False(((HFSSSimulationSetup)setups[0]).GetSimSetupInfo().SimulationSettings.Enabled);
+            Assert.False(t.Cell.Validate("h1"));
+            Assert.True(t.Cell.DeleteSimulationSetup("h1"));
+            Assert.Equal(new[] { "d1" }, t.Cell.SimulationSetups.Select(s => s.GetName()));
+            Assert.False(t.Cell.AddSimulationSetup(new HFSSSimulationSetup(new SimSetupInfo<HFSSSimulationSettings> { Name = "" })));
+        }
+
+        [Fact]
+        public void ValuesEvaluateUnitsVariablesAndComplexNumbers()
+        {
+            using var t = new TestDb();
+            Assert.Equal(2.5, new Value(2.5).ToDouble());
+            Assert.Equal(0.005, new Value("2mm+3mm").ToDouble(), 12);
+            Assert.Equal(-14.0, new Value("-(2+3)*2^2+6").ToDouble(), 12);
+            Assert.Equal(0.0254, new Value("1000mil").ToDouble(), 12);
+            VariableServer dbServer = t.Db.GetVariableServer();
+            VariableServer cellServer = t.Cell.GetVariableServer();
+            dbServer.AddVariable("$w", new Value("1mm"), true);
+            cellServer.AddVariable("h", new Value("$w*3"));
+            var v = new Value("$w*2+h", cellServer);
+            Assert.Equal(0.005, v.ToDouble(), 12);
+            Assert.True(v.IsParametric());
+            Assert.False(new Value("3um").IsParametric());
+            Assert.Equal(new Tuple<double, double>(1, 2), new Value(new Tuple<double, double>(1, 2)).ToComplex());
+            Assert.True(new Value("1mm").IsEqual(0.001));
+            Assert.Equal(new[] { 1.5, 2.0 }, Value.ToDoubleArray(Value.FromDoubleArray(new[] { 1.5, 2.0 })));
+            Assert.Throws<EDBErrorException>(() => new Value("nosuchvar*2").ToDouble());
+        }
+
+        [Fact]
+        public void VariableServersKeepVariables()
+        {
+            using var t = new TestDb();
+            VariableServer vs = t.Cell.GetVariableServer();
+            Assert.True(vs.AddVariable("a", new Value("1mm"), true));
+            Assert.True(vs.AddMenuVariable("m", 1, new List<Value> { new Value("1um"), new Value("2um") }));
+            Assert.True(vs.IsVariableParameter("a"));
+            Assert.False(vs.IsVariableParameter("m"));
+            Assert.True(vs.GetVariableValue("m", out Value m));
+            Assert.Equal("2um", m.ToString());
+            Assert.True(vs.SetVariableValue("a", new Value("m*2")));
+            Assert.True(vs.GetVariableValue("a", out Value a));
+            Assert.Equal(4e-6, a.ToDouble(), 15);
+            Assert.True(vs.SetVariableDescription("a", "width"));
+            Assert.Equal("width", vs.GetVariableDescription("a"));
+            Assert.Equal(new[] { "a", "m" }, vs.GetAllVariableNames());
+            Assert.True(vs.DeleteVariable("m"));
+            Assert.False(vs.GetVariableValue("m", out _));
+            Assert.Throws<EDBErrorException>(() => vs.AddVariable("a", new Value(1)));
+            Assert.Throws<EDBErrorException>(() => vs.DeleteVariable("m"));
+        }
+
+        [Fact]
+        public void LocaleIsSetAndRead()
+        {
+            Assert.Equal("C", Locale.SetLocale(1, "C"));
+            Assert.Equal("C", Locale.GetLocale(1));
+            Assert.Equal(1, Locale.ConfigThreadLocale(true));
+            Assert.Throws<EDBErrorException>(() => Locale.SetLocale(1, "no_such_locale"));
+        }
+    }
+}
