@@ -310,9 +310,8 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("MaxRefinePerPass", m_MaxRefinePerPass.ToString());
             writer.WriteElementString("MinPasses", m_MinPasses.ToString());
             writer.WriteElementString("MinConvergedPasses", m_MinConvergedPasses.ToString());
-            // The element is named "Broadband" but holds the adapt type enum name, such as
-            // kSingle.
-            writer.WriteElementString("Broadband", m_AdaptType.ToString());
+            // The adapt type is written by enum name, such as kSingle.
+            writer.WriteElementString("AdaptType", m_AdaptType.ToString());
             writer.WriteElementString("Basic", m_Basic.ToString());
             // Lists are written in the order single, broadband, multi-frequency, whatever
             // AdaptType is set.
@@ -409,9 +408,6 @@ namespace Melmedex.Prireza.SimSetupData.Data
         // only for Siwave based setup
         private bool m_AutoSelectNetsForSimulation;
         private bool m_IgnoreDummyNetsForSelectedNets;
-        /// <summary>
-        /// Left null by the constructor, so IncludeNets returns null until set.
-        /// </summary>
         private List<string> m_IncludeNets;
 
         // only for signal net setup
@@ -441,6 +437,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             m_PerformERC = false;
             m_AutoSelectNetsForSimulation = false;
             m_IgnoreDummyNetsForSelectedNets = true;
+            m_IncludeNets = new List<string>();
             m_ImprovedLossModel = "Level 1";
             m_IgnoreSmallHoles = 0;
             m_IgnoreSmallHolesMinDiameter = "";

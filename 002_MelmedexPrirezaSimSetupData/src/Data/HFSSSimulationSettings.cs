@@ -92,7 +92,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             base.ToXML(writer);
             writer.WriteElementString("Auto", m_IsAutoSetup.ToString());
             // The slider is written as its enum name, e.g. "kMedium".
-            writer.WriteElementString("SliderType", m_SliderType.ToString());
+            writer.WriteElementString("SolveSliderType", m_SliderType.ToString());
             m_AdaptiveSettings.ToXML(writer);
             m_HFSSPortSettings.ToXML(writer);
             m_SolverSettings.ToXML(writer);

@@ -48,8 +48,8 @@ namespace Melmedex.Prireza.SimSetupData.Data
         public override void ToXML(XmlWriter writer)
         {
             writer.WriteStartElement("SimulationSettings");
-            // Unlike the HFSS setup, this does not call base.ToXML, so Enabled and other base
-            // fields are not written.
+            // The common fields and sections come first, as in the HFSS setup.
+            base.ToXML(writer);
             m_AdaptiveSettings.ToXML(writer);
             m_FixedMeshSettings.ToXML(writer);
             m_QualityRefineSettings.ToXML(writer);

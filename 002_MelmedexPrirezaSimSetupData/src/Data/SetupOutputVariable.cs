@@ -3,8 +3,7 @@ using System.Xml;
 namespace Melmedex.Prireza.SimSetupData.Data
 {
     /// <summary>
-    /// One named output expression, written as bare child elements; the caller must open and close
-    /// the surrounding element.
+    /// One named output expression, written as one SetupOutputVariable element.
     /// </summary>
     public class SetupOutputVariable
     {
@@ -31,9 +30,11 @@ namespace Melmedex.Prireza.SimSetupData.Data
 
         public virtual void ToXML(XmlWriter writer)
         {
+            writer.WriteStartElement("SetupOutputVariable");
             writer.WriteElementString("Name", mName);
             writer.WriteElementString("Expression", mExpression);
             writer.WriteElementString("Domain", mDomain);
+            writer.WriteEndElement();
         }
 
         private string mName;

@@ -130,6 +130,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             m_FastSweep = false;
             m_AdaptiveSampling = false;
             m_EnforceDCAndCausality = false;
+            m_MinSolvedFreq = "0.01GHz";
             m_MatrixConvEntryList = new List<MatrixConvEntry>();
             m_FrequencyString = "Linear Step: 0GHz to 20GHz, step=0.05GHz";
             m_Frequencies = SetFrequencies("0GHz", "20GHz", "0.05GHz");
@@ -613,7 +614,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("AdvDCExtrapolation", m_AdvDCExtrapolation.ToString());
             writer.WriteElementString("MinSolvedFreq", m_MinSolvedFreq);
 
-            writer.WriteStartElement("m_MatrixConvEntryList");
+            writer.WriteStartElement("MatrixConvEntryList");
             foreach (MatrixConvEntry entry in m_MatrixConvEntryList)
             {
                 entry.ToXML(writer);
@@ -919,7 +920,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             string tFrequencyString = "";
             if (equalSpaced)
             {
-                tFrequencyString = "Linear Step: " + frequencyStrings[0] + " to " + frequencyStrings[frequencyStrings.Count -1] + ", step=" + frequencyStrings.Count.ToString();
+                tFrequencyString = "Linear Step: " + frequencyStrings[0] + " to " + frequencyStrings[frequencyStrings.Count -1] + ", step=" + (frequencyDouble[1] - frequencyDouble[0]).ToString();
             }
             else if (frequencyStrings.Count > 0)
             {

@@ -58,6 +58,16 @@ namespace Melmedex.Prireza.SimSetupData.IO
                 var sb = new Nexxim.AMISimulationSettingsBlock(m_SetupInfo.SimulationSettings, "SimulationSettings" );
                 block.Add ( sb );
             }
+            else if ( m_SetupInfo.SimSetupType == TSimSetupType.kSIwaveEMI )
+            {
+                var sb = new SIwave.SIWEMISimulationSettingsBlock(m_SetupInfo.SimulationSettings, "SimulationSettings" );
+                block.Add ( sb );
+            }
+            else if ( m_SetupInfo.SimSetupType == TSimSetupType.kHFSSPI )
+            {
+                var sb = new HFSSPISimulationSettingsBlock(m_SetupInfo.SimulationSettings, "SimulationSettings" );
+                block.Add ( sb );
+            }
             else if ( m_SetupInfo.SimSetupType == TSimSetupType.kAnalysisOption )
             {
                 // Analysis options are written under "ModifiedOptions", so readers must look for

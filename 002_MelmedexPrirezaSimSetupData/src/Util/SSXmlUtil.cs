@@ -379,6 +379,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.IsAutoSetup = XMLNodeToBool(simSettingsNode, "Auto", settings.IsAutoSetup);
 					// A missing SolveSliderType resets the slider to kMedium rather than keeping
 					// its current value.
@@ -414,6 +415,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					GetInitialMeshSettingsFromXML(simSettingsNode, settings.InitialMeshSettings);
 					GetDefeatureSettingsFromXML(simSettingsNode, settings.DefeatureSettings);
 					GetViaSettingsFromXML(simSettingsNode, settings.ViaSettings);
@@ -444,6 +446,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					// SIwave and DCIR read the same four top-level fields and three sections. DCIR
 					// adds its own section.
 					settings.UseSISettings = XMLNodeToBool(simSettingsNode, "UseSISettings", settings.UseSISettings);
@@ -473,6 +476,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.UseSISettings = XMLNodeToBool(simSettingsNode, "UseSISettings", settings.UseSISettings);
 					settings.UseCustomSettings = XMLNodeToBool(simSettingsNode, "UseCustomSettings", settings.UseCustomSettings);
 					settings.SISliderPos = XMLNodeToInt(simSettingsNode, "SISliderPos", settings.SISliderPos);
@@ -500,6 +504,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.RulesXml = XMLNodeToString(simSettingsNode, "RulesXml", settings.RulesXml);
 					settings.TagsXml = XMLNodeToString(simSettingsNode, "TagsXml", settings.TagsXml);
 					settings.Settings = XMLNodeToString(simSettingsNode, "Settings", settings.Settings);
@@ -521,6 +526,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.Settings = XMLNodeToString(simSettingsNode, "Settings", settings.Settings);
 					settings.PISliderPos = XMLNodeToInt(simSettingsNode, "PISliderPos", settings.PISliderPos);
 					settings.ModelType = XMLNodeToInt(simSettingsNode, "ModelType", settings.ModelType);
@@ -535,10 +541,9 @@ namespace Melmedex.Prireza.SimSetupData.Util
 					settings.IgnoreDummyNetsForSelectedNets = XMLNodeToBool(simSettingsNode, "IgnoreDummyNetsForSelectedNets", settings.IgnoreDummyNetsForSelectedNets);
 					String includeNets = "";
 					includeNets = XMLNodeToString(simSettingsNode, "IncludeNets", includeNets);
-					// The split on ';' keeps empty pieces. A missing or empty IncludeNets gives a
-					// list with one empty string, and "A;B;" gives three entries, the last one
-					// empty.
-					settings.IncludeNets = includeNets.Split(new char[] { ';' }).ToList<String>();
+					// The split on ';' drops empty pieces, so an empty IncludeNets gives an empty
+					// list, as it was written.
+					settings.IncludeNets = includeNets.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList<String>();
 					settings.ImprovedLossModel = XMLNodeToString(simSettingsNode, "ImprovedLossModel", settings.ImprovedLossModel);
 					settings.IgnoreSmallHoles = XMLNodeToInt(simSettingsNode, "IgnoreSmallHoles", settings.IgnoreSmallHoles);
 					settings.IgnoreSmallHolesMinDiameter = XMLNodeToString(simSettingsNode, "IgnoreSmallHolesMinDiameter", settings.IgnoreSmallHolesMinDiameter);
@@ -566,6 +571,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.GroupDelay = XMLNodeToBool(simSettingsNode, "GroupDelay", settings.GroupDelay);
 					settings.Perturbation = XMLNodeToDouble(simSettingsNode, "Perturbation", settings.Perturbation);
 					settings.Noise = XMLNodeToBool(simSettingsNode, "Noise", settings.Noise);
@@ -591,6 +597,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					// TimeSteps are replaced only when at least one Data pair is read. An empty
 					// TimeSteps element keeps the current steps.
 					Dictionary<String, String> ts = XMLNodeToStringStringDictionary(simSettingsNode, "TimeSteps");
@@ -628,6 +635,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.Delay = XMLNodeToString(simSettingsNode, "Delay", settings.Delay);
 					settings.RunMissingStepResponses = XMLNodeToBool(simSettingsNode, "RunMissingStepResponses", settings.RunMissingStepResponses);
 					settings.RepeatBitPattern = XMLNodeToString(simSettingsNode, "RepeatBitPattern", settings.RepeatBitPattern);
@@ -654,6 +662,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.Delay = XMLNodeToString(simSettingsNode, "Delay", settings.Delay);
 					settings.RunMissingStepResponses = XMLNodeToBool(simSettingsNode, "RunMissingStepResponses", settings.RunMissingStepResponses);
 					settings.AdditionalOptions = XMLNodeToString(simSettingsNode, "AdditionalOptions", settings.AdditionalOptions);
@@ -676,6 +685,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode simSettingsNode = inputNode.SelectSingleNode("SimulationSettings");
 				if (simSettingsNode != null)
 				{
+					settings.Enabled = XMLNodeToBool(simSettingsNode, "Enabled", settings.Enabled);
 					settings.UseTimeStep = XMLNodeToBool(simSettingsNode, "UseTimeStep", settings.UseTimeStep);
 					settings.TimeStep = XMLNodeToString(simSettingsNode, "TimeStep", settings.TimeStep);
 					settings.RevToLegacy = XMLNodeToBool(simSettingsNode, "RevToLegacy", settings.RevToLegacy);
@@ -703,15 +713,13 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				{
 					List<Nexxim.OptionValue> optionValues = new List<Nexxim.OptionValue>();
 
-					var nodes = baseOptNode.SelectNodes("Data");
-					foreach (System.Xml.XmlNode node in nodes)
+					// Each child element is one option, named after it and holding its value, as
+					// OptionValue.ToXML writes it.
+					foreach (System.Xml.XmlNode node in baseOptNode.ChildNodes)
 					{
-						// Each Data element needs both Name and Value children. A missing one
-						// throws and ends the loop through the catch below.
-						String name = node.SelectSingleNode("Name").InnerText;
-						String value = node.SelectSingleNode("Value").InnerText;
-						XMLNodeToOptionValueList(name, value, optionValues);
+						XMLNodeToOptionValueList(node.Name, node.InnerText, optionValues);
 					}
+					setupInfo.SimulationSettings.OptionValueList = optionValues;
 				}
 			}
 			catch (Exception ex)
@@ -1078,6 +1086,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 							settings.SolverType = HFSSSolverSettings.TSolverType.kIterativeSolver;
 					}
 					settings.RelativeResidual = XMLNodeToDouble(subNode, "RelativeResidual", settings.RelativeResidual);
+					settings.UseShellElements = XMLNodeToBool(subNode, "UseShellElements", settings.UseShellElements);
 					settings.EnhancedLowFreqAccuracy = XMLNodeToBool(subNode, "EnhancedLowFreqAccuracy", settings.EnhancedLowFreqAccuracy);
 				}
 			}
@@ -1130,9 +1139,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 					settings.MaxCoupledLines = XMLNodeToInt(subNode, "MaxCoupledLines", settings.MaxCoupledLines);
 					settings.MinVoidArea = XMLNodeToString(subNode, "MinVoidArea", settings.MinVoidArea);
 					settings.MinPadAreaToMesh = XMLNodeToString(subNode, "MinPadAreaToMesh", settings.MinPadAreaToMesh);
-					// This field is read under the element name m_MinPlaneAreaToMesh, unlike the
-					// other fields here, which use the property name.
-					settings.MinPlaneAreaToMesh = XMLNodeToString(subNode, "m_MinPlaneAreaToMesh", settings.MinPlaneAreaToMesh);
+					settings.MinPlaneAreaToMesh = XMLNodeToString(subNode, "MinPlaneAreaToMesh", settings.MinPlaneAreaToMesh);
 					settings.SnapLengthThreshold = XMLNodeToString(subNode, "SnapLengthThreshold", settings.SnapLengthThreshold);
 					settings.MeshAutoMatic = XMLNodeToBool(subNode, "MeshAutoMatic", settings.MeshAutoMatic);
 					settings.MeshFrequency = XMLNodeToString(subNode, "MeshFrequency", settings.MeshFrequency);
@@ -1314,10 +1321,8 @@ namespace Melmedex.Prireza.SimSetupData.Util
 
 				if (matrixConvEntryListNode != null)
 				{
-					// Only the first MatrixConvEntry child is read.
-					System.Xml.XmlNode matrixConvEntryNode = matrixConvEntryListNode.SelectSingleNode("MatrixConvEntry");
-
-					if (matrixConvEntryNode != null)
+					// Every MatrixConvEntry child is read, in document order.
+					foreach (System.Xml.XmlNode matrixConvEntryNode in matrixConvEntryListNode.SelectNodes("MatrixConvEntry"))
 					{
 						MatrixConvEntry entry;
 						// A fresh entry starts from MatrixConvEntry defaults, and missing ports
@@ -1513,25 +1518,15 @@ namespace Melmedex.Prireza.SimSetupData.Util
 							defaultFrequency = SweepData.ApplyFrequencyUnit(defaultFrequency, sweepDataList[0].FrequencyString);
 						}
 					}
-					// When the list element exists but has no AdaptiveFrequencyData children, no
-					// entries are read. If the list already has an entry, the first one gets the
-					// computed default frequency.
+					// The entries read replace those held: a list element with no
+					// AdaptiveFrequencyData children gives an empty list, as it was written.
 					if (adpFreqNode.SelectNodes("AdaptiveFrequencyData").Count == 0)
 					{
-						AdaptiveFrequencyData adaptiveFrequencyData = null;
-						if (adpFreqDataList.Count == 0)
-						{
-							adaptiveFrequencyData = new AdaptiveFrequencyData();
-						}
-						else
-						{
-							adaptiveFrequencyData = adpFreqDataList[0];
-						}
-						adaptiveFrequencyData.AdaptiveFrequency = defaultFrequency;
+						adpFreqDataList.Clear();
 					}
 					else
 					{
-						bool firstTime = true;
+						adpFreqDataList.Clear();
 						var nodes = adpFreqNode.SelectNodes("AdaptiveFrequencyData");
 						foreach (System.Xml.XmlNode node in nodes)
 						{
@@ -1558,15 +1553,6 @@ namespace Melmedex.Prireza.SimSetupData.Util
 
 							if (adaptiveFrequencyData != null)
 							{
-								// A list that holds exactly one entry is replaced by the entries
-								// read from XML, and the removal happens only once, before the
-								// first read entry. A list that holds zero or two or more entries
-								// is appended to, so what it had before stays in front.
-								if (firstTime && (adpFreqDataList.Count == 1))
-								{
-									adpFreqDataList.RemoveAt(0);
-									firstTime = false;
-								}
 								adpFreqDataList.Add(adaptiveFrequencyData);
 							}
 						}
@@ -1592,18 +1578,18 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				// else is kept as a string.
 				if (Boolean.TryParse(value, out bv))
 				{
-					optionValue = new Nexxim.BoolOptionValue(bv);
+					optionValue = new Nexxim.BoolOptionValue(name, bv);
 				}
 				else if (int.TryParse(value, out i))
 				{
-					optionValue = new Nexxim.IntOptionValue(i);
+					optionValue = new Nexxim.IntOptionValue(name, i);
 				}
 					else if (Double.TryParse(value, out d))
 				{
-					optionValue = new Nexxim.RealOptionValue(d);
+					optionValue = new Nexxim.RealOptionValue(name, d);
 				}
 					else
-				optionValue = new Nexxim.StringOptionValue(value);
+				optionValue = new Nexxim.StringOptionValue(name, value);
 
 				optionList.Add(optionValue);
 			}
@@ -1793,15 +1779,11 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				}
 				if (node != null)
 				{
-					// Only kPEM, kSIwave and kLNA are recognised. Any other text, and a missing
-					// element, gives kHFSS.
+					// Every kind is recognised by its member name, as SimSetupInfo.ToXML writes it.
+					// Any other text, and a missing element, gives kHFSS.
 					String tStr = node.InnerText;
-					if (tStr == "kPEM")
-						eVal = TSimSetupType.kPEM;
-					else if (tStr == "kSIwave")
-						eVal = TSimSetupType.kSIwave;
-					else if (tStr == "kLNA")
-						eVal = TSimSetupType.kLNA;
+					if (Enum.IsDefined(typeof(TSimSetupType), tStr) && tStr != "kNumSetupTypes")
+						eVal = (TSimSetupType)Enum.Parse(typeof(TSimSetupType), tStr);
 				}
 
 				return eVal;

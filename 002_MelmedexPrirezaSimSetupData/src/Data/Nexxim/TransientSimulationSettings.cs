@@ -220,15 +220,17 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
 		{
 			writer.WriteStartElement("SimulationSettings");
 			base.ToXML(writer);
-			// Data elements go directly under SimulationSettings with no wrapper element. They
-			// follow dictionary enumeration order.
+			// Step/stop pairs go in a TimeSteps element as Data elements with Name (step) and Value
+			// (stop), in dictionary enumeration order.
+			writer.WriteStartElement("TimeSteps");
 			foreach (KeyValuePair<string, string> timeStep in m_TimeSteps)
 			{
 				writer.WriteStartElement("Data");
-				writer.WriteElementString("Step", timeStep.Key);
-				writer.WriteElementString("Stop", timeStep.Value);
+				writer.WriteElementString("Name", timeStep.Key);
+				writer.WriteElementString("Value", timeStep.Value);
 				writer.WriteEndElement();
 			}
+			writer.WriteEndElement();
 			writer.WriteElementString("Accuracy", m_Accuracy);
 			writer.WriteElementString("EnableTransientNoise", m_EnableTransientNoise.ToString());
 			writer.WriteElementString("NoiseFmax", m_NoiseFmax);

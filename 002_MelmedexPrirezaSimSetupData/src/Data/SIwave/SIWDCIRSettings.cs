@@ -207,8 +207,8 @@ namespace Melmedex.Prireza.SimSetupData.Data.SIwave
 			foreach (KeyValuePair<string, int> item in m_SourceTermsToGround)
 			{
 				writer.WriteStartElement("Data");
-				writer.WriteElementString("SourceName", item.Key);
-				writer.WriteElementString("TermToGround", item.Value.ToString());
+				writer.WriteElementString("Name", item.Key);
+				writer.WriteElementString("Value", item.Value.ToString());
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement();

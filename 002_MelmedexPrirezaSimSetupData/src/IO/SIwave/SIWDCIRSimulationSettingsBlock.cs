@@ -11,10 +11,9 @@ namespace Melmedex.Prireza.SimSetupData.IO.SIwave
     {
         public SIWDCIRSimulationSettingsBlock ( BaseSimulationSettings settings, string name = "SimulationSettings" ) : base (settings, name)
         {
+            // The base constructor has already filled the block through this class's
+            // InjectFieldsInto, so it is not called a second time here.
             m_Settings = settings as SIWDCIRSimulationSettings;
-            // The base constructor has already injected once; calling again here means the base
-            // fields may be added twice unless the base guards against it.
-            InjectFieldsInto ( this );
         }
 
         override public void InjectFieldsInto ( Block block )
