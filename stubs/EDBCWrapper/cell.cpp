@@ -258,7 +258,8 @@ EXPORT bool EDBValue_GetComplex(void* h, double* re, double* im)
 }
 
 GET_STR(EDBValue_GetText, bool, "Value", "Text")
-EXPORT bool EDBValue_IsParametric(void* h) { LOCK; Obj* v = need(h, "EDBValue_IsParametric", "Value"); return v && is_parametric(v->str("Text"), v->ref("Server")); }
+// A Value that holds a plain number has no handle: it is not parametric.
+EXPORT bool EDBValue_IsParametric(void* h) { LOCK; Obj* v = h ? need(h, "EDBValue_IsParametric", "Value") : nullptr; return v && is_parametric(v->str("Text"), v->ref("Server")); }
 DELETE_FN(EDBValue_Delete)
 
 // ---------------------------------------------------------------- variable servers

@@ -125,6 +125,19 @@ void kill(Obj* o)
         if (dbs[i] == o) { dbs.erase(dbs.begin() + i); break; }
 }
 
+static bool ends_with_ids(const std::string& key) { return key.size() >= 3 && key.compare(key.size() - 3, 3, "Ids") == 0; }
+
+// Points the id lists of o at the objects that byId gives for the ids they hold.
+static void remap_ids(Obj* o, const std::map<int64_t, Obj*>& byId)
+{
+    for (auto& [key, ids] : o->v)
+        if (ends_with_ids(key))
+            for (double& id : ids) {
+                auto it = byId.find((int64_t)id);
+                if (it != byId.end()) id = (double)it->second->id;
+            }
+}
+
 static Obj* clone_into(const Obj* src, Obj* owner, std::map<const Obj*, Obj*>& map)
 {
     Obj* o = make(src->kind, owner, src->type);
@@ -141,10 +154,14 @@ Obj* clone(const Obj* src, Obj* owner)
 {
     std::map<const Obj*, Obj*> map;
     Obj* o = clone_into(src, owner, map);
-    // References inside the copied tree point at the copies.
-    for (auto& [from, to] : map)
+    // References and id lists inside the copied tree point at the copies.
+    std::map<int64_t, Obj*> byId;
+    for (auto& [from, to] : map) byId[from->id] = to;
+    for (auto& [from, to] : map) {
         for (auto& [key, target] : to->r)
             if (map.count(target)) target = map[target];
+        remap_ids(to, byId);
+    }
     return o;
 }
 
@@ -637,6 +654,7 @@ Obj* load_database(const std::string& folder)
     }
     for (auto& [o, ref] : refs)
         if (byOld.count(ref.second)) o->r[ref.first] = byOld[ref.second];
+    for (auto& [old, o] : byOld) remap_ids(o, byOld);
     if (!root || root->kind != "Database") { error("no database in " + folder); return nullptr; }
     return root;
 }

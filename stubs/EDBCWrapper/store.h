@@ -30,7 +30,8 @@ struct Obj {
     std::map<std::string, std::string> s;         // text properties
     std::map<std::string, double> d;              // number and flag properties
     std::map<std::string, Obj*> r;                // references to other objects
-    std::map<std::string, std::vector<double>> v; // number lists
+    std::map<std::string, std::vector<double>> v; // number lists; one whose key ends in "Ids" holds object ids,
+                                                  // which clone and load point at the copies
     std::vector<Obj*> items;                      // an iterator's or collection's snapshot
     size_t pos = 0;                               // an iterator's place in items
 

@@ -114,9 +114,8 @@ namespace Melmedex.Prireza.Edb.Cell
         { 
                 get
                 {
-                    // Enumerates nets from a zero handle, not this pair's handle, so the result is
-                    // not limited to the pair's two nets.
-                    return LayoutObj.GetEnumerator<Net>(IntPtr.Zero, LayoutObjType.Net).HandleErrors();
+                    // The pair's nets are its positive and negative net.
+                    return base.Nets;
                 }
         }
 

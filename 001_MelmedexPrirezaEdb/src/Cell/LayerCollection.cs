@@ -331,7 +331,7 @@ namespace Melmedex.Prireza.Edb.Cell
 			var layerTypes = new List<LayerType>();
 			// A typeset that matches none of these branches leaves the list empty, so the filter
 			// passed to the native call is zero.
-			if (typeset == LayerTypeSet.AllLayerSet)
+			if (typeset == LayerTypeSet.StackupLayerSet)
 			{
 				layerTypes.Add(LayerType.DielectricLayer);
 				layerTypes.Add(LayerType.ConductingLayer);
@@ -368,7 +368,7 @@ namespace Melmedex.Prireza.Edb.Cell
 		public IEnumerable<ILayerReadOnly> Layers(LayerTypeSet typeset)
 		{
 			var layerTypes = new List<LayerType>();
-			if (typeset == LayerTypeSet.AllLayerSet)
+			if (typeset == LayerTypeSet.StackupLayerSet)
 			{
 				layerTypes.Add(LayerType.DielectricLayer);
 				layerTypes.Add(LayerType.ConductingLayer);

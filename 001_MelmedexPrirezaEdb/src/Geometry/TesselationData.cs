@@ -49,8 +49,7 @@ namespace Melmedex.Prireza.Edb.Geometry
         }
 
         /// <summary>
-        /// The return value of the native MoveNext is ignored. Iteration ends only when GetTriangle
-        /// fails and mCurrent stays null.
+        /// Iteration ends when the native MoveNext reports no further triangle or GetTriangle fails.
         /// </summary>
         public bool MoveNext()
         {
@@ -73,7 +72,7 @@ namespace Melmedex.Prireza.Edb.Geometry
                                                                 retVal.DoubleVectorReturnValue[7],
                                                                 retVal.DoubleVectorReturnValue[8]));
             }
-            return HandleErrors(Current != null);
+            return HandleErrors(res && Current != null);
         }
 
         public void Reset()
