@@ -132,7 +132,7 @@ namespace Melmedex.Prireza.Tests
                 for (int j = 0; j < 3; j++)
                     grid.Add(new PointData(i, j));
             var shape = PolygonData.Get2DAlphaShape(grid, 1);
-            Assert.Equal(4, shape.Single().Area(), 9);
+            Assert.Equal(4, shape.Single().Area(), 1e-6);
             Assert.Empty(PolygonData.Get2DAlphaShape(grid, 0.5));
         }
 
@@ -179,28 +179,29 @@ namespace Melmedex.Prireza.Tests
         {
             var a = Box(0, 0, 1, 1);
             var b = Box(0.5, 0.5, 1.5, 1.5);
-            Assert.Equal(1.75, a.Unite(b).Single().Area(), 12);
-            Assert.Equal(0.75, a.Subtract(b).Single().Area(), 12);
-            Assert.Equal(0.25, a.Intersect(b).Single().Area(), 12);
+            // Boost.Geometry's overlay rounds to a fine grid: areas agree to 1e-6.
+            Assert.Equal(1.75, a.Unite(b).Single().Area(), 1e-6);
+            Assert.Equal(0.75, a.Subtract(b).Single().Area(), 1e-6);
+            Assert.Equal(0.25, a.Intersect(b).Single().Area(), 1e-6);
             var xor = a.Xor(b);
             Assert.Equal(2, xor.Count);
-            Assert.Equal(1.5, xor.Sum(p => p.Area()), 12);
+            Assert.Equal(1.5, xor.Sum(p => p.Area()), 1e-6);
             Assert.Equal(2, a.Unite(Box(3, 0, 4, 1)).Count);
             Assert.Null(PolygonData.Unite(new List<PolygonData>()));
             // Outlines of arcs alone (two vertices) take part too, as chords.
             Assert.Equal(2 * Math.PI, new PolygonData(0, 0, 1).Unite(new PolygonData(3, 0, 1)).Sum(p => p.Area()), 1e-3);
             var ring = Box(0, 0, 3, 3).Subtract(Box(1, 1, 2, 2)).Single();
             Assert.Single(ring.Holes);
-            Assert.Equal(8, ring.Area(), 12);
+            Assert.Equal(8, ring.Area(), 1e-6);
 
             var square = Box(0, 0, 2, 2);
             var sharp = square.Expand(0.5, 1e-4, false, 0).Single();
             Near(new[] { -0.5, -0.5, 2.5, 2.5 }, BBox(sharp));
-            Assert.Equal(9, sharp.Area(), 9);
+            Assert.Equal(9, sharp.Area(), 1e-6);
             var round = square.Expand(0.5, 1e-4, true, 0).Single();
             Near(new[] { -0.5, -0.5, 2.5, 2.5 }, BBox(round), 6);
             Assert.Equal(8 + Math.PI / 4, round.Area(), 1e-3);
-            Assert.Equal(1, square.Expand(-0.5, 1e-4, false, 0).Single().Area(), 9);
+            Assert.Equal(1, square.Expand(-0.5, 1e-4, false, 0).Single().Area(), 1e-6);
         }
 
         [Fact]

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Melmedex.Prireza.Edb;
 using Melmedex.Prireza.Edb.Cell;
+using Melmedex.Prireza.Edb.Cell.Hierarchy;
 using Melmedex.Prireza.Edb.Cell.Primitive;
+using Melmedex.Prireza.Edb.Cell.Terminal;
 using Melmedex.Prireza.Edb.Definition;
 using Melmedex.Prireza.Edb.Geometry;
 using Melmedex.Prireza.Edb.Utility;
@@ -197,9 +199,17 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal("V2", inst.GetName());
             Assert.True(inst.GetPadstackInstanceTerminal().IsNull());
             Assert.Empty(inst.GetPinGroups());
+            var other = Via(t, top, bot, net, def, "V3");
+            var group = PinGroup.Create(t.Layout, "G1", new List<PadstackInstance> { inst });
+            Assert.True(inst.IsInPinGroup(group));
+            Assert.False(other.IsInPinGroup(group));
+            Assert.Equal(new[] { "G1" }, inst.GetPinGroups().Select(g => g.GetName()));
+            PadstackInstanceTerminal.Create(t.Layout, net, "T1", inst, top);
+            Assert.Equal("T1", inst.GetPadstackInstanceTerminal().GetName());
+            Assert.True(other.GetPadstackInstanceTerminal().IsNull());
 
             inst.Delete();
-            Assert.Empty(t.Layout.PadstackInstances);
+            Assert.Equal(new[] { "V3" }, t.Layout.PadstackInstances.Select(i => i.GetName()));
         }
 
         [Theory]
@@ -273,12 +283,14 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(2e-6, outline.Area(), 15);
 
             // Vias are no layout pins; what is gone or no rectangle/polygon converts nothing.
-            var rect2 = Rectangle.Create(t.Layout, "BOT", null, RectangleRepresentationType.CenterWidthHeight, 0, 0, 2e-3, 1e-3, 0, 0);
+            var rect2 = Rectangle.Create(t.Layout, "BOT", net, RectangleRepresentationType.CenterWidthHeight, 0, 0, 2e-3, 1e-3, 0, 0);
             Assert.True(t.Layout.ConvertPrimitivestoVias(new List<Primitive> { rect2 }));
             var via = t.Layout.PadstackInstances.Last();
             Assert.False(via.IsLayoutPin());
             Assert.Equal("Rectangle_0.002x0.001", via.GetPadstackDef().GetName());
-            Assert.Equal(4, t.Db.PadstackDefs.Count());
+            // The same rectangle on another layer shares the definition, which gains that layer.
+            Assert.Equal(3, t.Db.PadstackDefs.Count());
+            Assert.Equal(new[] { "TOP", "BOT" }, via.GetPadstackDef().GetData().GetLayerNames());
             Assert.Throws<EDBErrorException>(() => t.Layout.ConvertPrimitivestoVias(all));
             Assert.False(t.Layout.ConvertPrimitivestoVias(new List<Primitive>()));
             Assert.False(t.Layout.ConvertPrimitivestoVias(null));

@@ -61,31 +61,7 @@ EXPORT bool EDBCell_SetName(void* h, const char* name)
     return true;
 }
 
-EXPORT bool EDBCell_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* c = need(h, "EDBCell_GetProductProperty", "Cell");
-    std::string text;
-    bool found = c && get_product_prop(c, product, attr, text);
-    ret_str(cb, text);
-    return found;
-}
-
-EXPORT bool EDBCell_SetProductProperty(void* h, int32_t product, int32_t attr, const char* text)
-{
-    LOCK;
-    Obj* c = need(h, "EDBCell_SetProductProperty", "Cell");
-    if (c) set_product_prop(c, product, attr, cstr(text));
-    return c != nullptr;
-}
-
-EXPORT bool EDBCell_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* c = need(h, "EDBCell_GetProductPropertyIds", "Cell");
-    ret_longs(cb, c ? product_prop_ids(c, product) : std::vector<int64_t>());
-    return c != nullptr;
-}
+PRODUCT_PROPS(EDBCell, "Cell")
 
 // ---------------------------------------------------------------- simulation setups
 

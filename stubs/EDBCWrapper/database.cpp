@@ -55,6 +55,9 @@ EXPORT void* EDB_OpenWithLytComp(const char* path, int32_t readOnly, const char*
     return EDB_Open(path, readOnly);
 }
 
+// No key unlocks anything on the stand-in: every pass is refused.
+EXPORT void EDB_Unlock(int32_t pass) { LOCK; error("EDB_Unlock: the pass is refused"); }
+
 EXPORT void* EDB_Find(int32_t id)
 {
     LOCK;
@@ -129,31 +132,7 @@ EXPORT bool EDB_GetCells(void* h, int32_t type, int32_t topOnly, LongVecCb cb)
     return db != nullptr;
 }
 
-EXPORT bool EDB_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* db = need(h, "EDB_GetProductProperty", "Database");
-    std::string text;
-    bool found = db && get_product_prop(db, product, attr, text);
-    ret_str(cb, text);
-    return found;
-}
-
-EXPORT bool EDB_SetProductProperty(void* h, int32_t product, int32_t attr, const char* text)
-{
-    LOCK;
-    Obj* db = need(h, "EDB_SetProductProperty", "Database");
-    if (db) set_product_prop(db, product, attr, cstr(text));
-    return db != nullptr;
-}
-
-EXPORT bool EDB_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* db = need(h, "EDB_GetProductPropertyIds", "Database");
-    ret_longs(cb, db ? product_prop_ids(db, product) : std::vector<int64_t>());
-    return db != nullptr;
-}
+PRODUCT_PROPS(EDB, "Database")
 
 EXPORT void EDB_GetDirectory(void* h, StrCb cb) { LOCK; Obj* db = need(h, "EDB_GetDirectory", "Database"); ret_str(cb, db ? db->str("Folder") : ""); }
 

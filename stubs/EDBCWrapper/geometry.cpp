@@ -27,7 +27,6 @@
 #include <set>
 
 #define BOOST_ALLOW_DEPRECATED_HEADERS
-#define BOOST_GEOMETRY_NO_ROBUSTNESS // exact doubles, no rescaling to an integer grid
 #include <boost/geometry.hpp>
 #include <boost/geometry/geometries/point_xy.hpp>
 #include <boost/geometry/geometries/polygon.hpp>
@@ -1086,7 +1085,8 @@ EXPORT int32_t EDBPolygonData_GetIntersectionType(void* h, void* o, double tol)
     double inter = 0;
     for (auto& s : shapes_bool(OpIntersect, {a}, {b})) inter += shape_area(s);
     double aa = shape_area(a), ab = shape_area(b);
-    double eps = std::max(tol * (ring_perimeter(a.outer) + ring_perimeter(b.outer)), 1e-9 * std::max(aa, ab));
+    // Boost's overlay rounds to a fine grid: areas that agree to 1e-6 are the same.
+    double eps = std::max(tol * (ring_perimeter(a.outer) + ring_perimeter(b.outer)), 1e-6 * std::max(aa, ab));
     if (inter <= eps) return 1;
     bool a_in = std::fabs(inter - aa) <= eps, b_in = std::fabs(inter - ab) <= eps;
     return a_in && b_in ? 4 : a_in ? 2 : b_in ? 3 : 5;

@@ -224,31 +224,7 @@ EXPORT bool EDBComponentDef_RemovePin(void* h)
     return pin != nullptr;
 }
 
-EXPORT bool EDBComponentDef_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* def = need_def(h, "EDBComponentDef_GetProductProperty");
-    std::string text;
-    bool found = def && get_product_prop(def, product, attr, text);
-    ret_str(cb, text);
-    return found;
-}
-
-EXPORT bool EDBComponentDef_SetProductProperty(void* h, int32_t product, int32_t attr, const char* text)
-{
-    LOCK;
-    Obj* def = need_def(h, "EDBComponentDef_SetProductProperty");
-    if (def) set_product_prop(def, product, attr, cstr(text));
-    return def != nullptr;
-}
-
-EXPORT bool EDBComponentDef_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* def = need_def(h, "EDBComponentDef_GetProductPropertyIds");
-    ret_longs(cb, def ? product_prop_ids(def, product) : std::vector<int64_t>());
-    return def != nullptr;
-}
+PRODUCT_PROPS(EDBComponentDef, "ComponentDef")
 
 EXPORT void EDBComponentDef_Cleanup(void* h) {}
 IS_SAME(EDBComponentDef_IsSameAs, bool)

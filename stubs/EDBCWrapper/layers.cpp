@@ -260,31 +260,7 @@ GET_NUM(EDBLayer_GetDrawOverride, int32_t, "Layer", "DrawOverride")
 SET_NUM(EDBLayer_SetDrawOverride, bool, int32_t, "Layer", "DrawOverride")
 GET_NUM(EDBLayer_IsViaLayer, bool, "Layer", "Via")
 
-EXPORT bool EDBLayer_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* l = need(h, "EDBLayer_GetProductProperty", "Layer");
-    std::string t;
-    bool found = l && get_product_prop(l, product, attr, t);
-    ret_str(cb, t);
-    return found;
-}
-
-EXPORT bool EDBLayer_SetProductProperty(void* h, int32_t product, int32_t attr, const char* value)
-{
-    LOCK;
-    Obj* l = need(h, "EDBLayer_SetProductProperty", "Layer");
-    if (l) set_product_prop(l, product, attr, cstr(value));
-    return l != nullptr;
-}
-
-EXPORT bool EDBLayer_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* l = need(h, "EDBLayer_GetProductPropertyIds", "Layer");
-    ret_longs(cb, l ? product_prop_ids(l, product) : std::vector<int64_t>());
-    return l != nullptr;
-}
+PRODUCT_PROPS(EDBLayer, "Layer")
 
 EXPORT bool EDBLayer_IsInZone(void* h, int32_t zone) { LOCK; Obj* l = need(h, "EDBLayer_IsInZone", "Layer"); return l && has_zone(l, zone); }
 
@@ -568,31 +544,7 @@ EXPORT bool EDBLayerCollection_GetTopBottomLayers(void* h, int32_t filter, void*
     return *top != nullptr;
 }
 
-EXPORT bool EDBLayerCollection_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* lc = need(h, "EDBLayerCollection_GetProductProperty", "LayerCollection");
-    std::string t;
-    bool found = lc && get_product_prop(lc, product, attr, t);
-    ret_str(cb, t);
-    return found;
-}
-
-EXPORT bool EDBLayerCollection_SetProductProperty(void* h, int32_t product, int32_t attr, const char* value)
-{
-    LOCK;
-    Obj* lc = need(h, "EDBLayerCollection_SetProductProperty", "LayerCollection");
-    if (lc) set_product_prop(lc, product, attr, cstr(value));
-    return lc != nullptr;
-}
-
-EXPORT bool EDBLayerCollection_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* lc = need(h, "EDBLayerCollection_GetProductPropertyIds", "LayerCollection");
-    ret_longs(cb, lc ? product_prop_ids(lc, product) : std::vector<int64_t>());
-    return lc != nullptr;
-}
+PRODUCT_PROPS(EDBLayerCollection, "LayerCollection")
 
 // The dielectric layers from start to end (in either order; only dielectrics may lie between) become one
 // dielectric layer of the merged name and material with their summed thickness, in the place of the top

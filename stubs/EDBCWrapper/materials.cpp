@@ -288,23 +288,8 @@ EXPORT bool EDBMaterialDef_GetAllProperties(void* h, LongVecCb cb)
     return m != nullptr;
 }
 
-EXPORT bool EDBMaterialDef_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* m = material(h, "EDBMaterialDef_GetProductProperty");
-    std::string text;
-    bool found = m && get_product_prop(m, product, attr, text);
-    ret_str(cb, text);
-    return found;
-}
-
-EXPORT bool EDBMaterialDef_SetProductProperty(void* h, int32_t product, int32_t attr, const char* text)
-{
-    LOCK;
-    Obj* m = material(h, "EDBMaterialDef_SetProductProperty");
-    if (m) set_product_prop(m, product, attr, cstr(text));
-    return m != nullptr;
-}
+GET_PRODUCT_PROP(EDBMaterialDef_GetProductProperty, "MaterialDef")
+SET_PRODUCT_PROP(EDBMaterialDef_SetProductProperty, "MaterialDef")
 
 // ---------------------------------------------------------------- thermal modifiers
 

@@ -116,3 +116,7 @@ Obj* load_database(const std::string& folder);
 #define SET_REF(fn, R, kind_, key) EXPORT R fn(void* h, void* x) { LOCK; Obj* o = need(h, #fn, kind_); if (!o) return (R)0; o->r[key] = live(x); return (R)1; }
 #define DELETE_FN(fn) EXPORT void fn(void* h) { LOCK; if (Obj* o = live(h)) kill(o); }
 #define IS_SAME(fn, R) EXPORT R fn(void* a, void* b) { LOCK; return need(a, #fn) && a == b; }
+#define GET_PRODUCT_PROP(fn, kind_) EXPORT bool fn(void* h, int32_t product, int32_t attr, StrCb cb) { LOCK; Obj* o = need(h, #fn, kind_); std::string t; bool found = o && get_product_prop(o, product, attr, t); ret_str(cb, t); return found; }
+#define SET_PRODUCT_PROP(fn, kind_) EXPORT bool fn(void* h, int32_t product, int32_t attr, const char* text) { LOCK; Obj* o = need(h, #fn, kind_); if (o) set_product_prop(o, product, attr, cstr(text)); return o != nullptr; }
+#define GET_PRODUCT_PROP_IDS(fn, kind_) EXPORT bool fn(void* h, int32_t product, LongVecCb cb) { LOCK; Obj* o = need(h, #fn, kind_); ret_longs(cb, o ? product_prop_ids(o, product) : std::vector<int64_t>()); return o != nullptr; }
+#define PRODUCT_PROPS(prefix, kind_) GET_PRODUCT_PROP(prefix##_GetProductProperty, kind_) SET_PRODUCT_PROP(prefix##_SetProductProperty, kind_) GET_PRODUCT_PROP_IDS(prefix##_GetProductPropertyIds, kind_)

@@ -107,7 +107,7 @@ namespace Melmedex.Prireza.Edb.LayoutInstance
 
         public override bool IsNull()
         {
-            return true;
+            return base.IsNull() && mBegin == IntPtr.Zero;
         }
     }
 

@@ -104,6 +104,8 @@ namespace Melmedex.Prireza.Edb.Cell.Terminal
                     return new PadstackInstanceTerminal(term.EDBHandle).HandleErrors();
                 case TerminalType.BundleTerminal:
                     return new BundleTerminal(term.EDBHandle).HandleErrors();
+                case TerminalType.PinGroupTerminal:
+                    return new PinGroupTerminal(term.EDBHandle).HandleErrors();
                 default:
                     // Any type not listed above, including ones added on the native side later,
                     // still yields a usable base Terminal rather than failing.
