@@ -17,9 +17,7 @@
 
 #include <cctype>
 #include <cstring>
-#include <fstream>
 #include <set>
-#include <sstream>
 
 enum BondwireKind { BW_Apd = 0, BW_Jedec4 = 1, BW_Jedec5 = 2 };
 
@@ -279,97 +277,6 @@ EXPORT bool EDBJedec5BondwireDef_SetParameters(void* h, void* ttd, void* dpa, vo
 
 namespace {
 
-// An element of the file: its tag, attributes and child elements (text is not used).
-struct XmlNode {
-    std::string tag;
-    std::map<std::string, std::string> attrs;
-    std::vector<XmlNode> kids;
-    std::string attr(const std::string& k) const { auto it = attrs.find(k); return it == attrs.end() ? "" : it->second; }
-};
-
-struct XmlReader {
-    std::string t;
-    size_t i = 0;
-    std::string problem;
-
-    bool fail(const std::string& why) { if (problem.empty()) problem = why + " at offset " + std::to_string(i); return false; }
-    void ws() { while (i < t.size() && isspace((unsigned char)t[i])) ++i; }
-    bool starts(const char* s) const { return t.compare(i, strlen(s), s) == 0; }
-    bool skip_to(const char* end)
-    {
-        size_t k = t.find(end, i);
-        if (k == std::string::npos) return fail(std::string("no ") + end);
-        i = k + strlen(end);
-        return true;
-    }
-    // Declarations, comments and processing instructions between elements.
-    bool misc()
-    {
-        for (;;) {
-            ws();
-            if (starts("<?")) { if (!skip_to("?>")) return false; }
-            else if (starts("<!--")) { if (!skip_to("-->")) return false; }
-            else if (starts("<!")) { if (!skip_to(">")) return false; }
-            else return true;
-        }
-    }
-    std::string name()
-    {
-        size_t k = i;
-        while (i < t.size() && (isalnum((unsigned char)t[i]) || t[i] == '_' || t[i] == '-' || t[i] == '.' || t[i] == ':')) ++i;
-        return t.substr(k, i - k);
-    }
-    static std::string decode(const std::string& s)
-    {
-        static const std::pair<const char*, char> ents[] = {{"&lt;", '<'}, {"&gt;", '>'}, {"&amp;", '&'}, {"&quot;", '"'}, {"&apos;", '\''}};
-        std::string out;
-        for (size_t k = 0; k < s.size(); ++k) {
-            bool done = false;
-            for (auto& e : ents)
-                if (s.compare(k, strlen(e.first), e.first) == 0) { out += e.second; k += strlen(e.first) - 1; done = true; break; }
-            if (!done) out += s[k];
-        }
-        return out;
-    }
-    bool element(XmlNode& n)
-    {
-        if (!starts("<")) return fail("an element is missing");
-        ++i;
-        n.tag = name();
-        if (n.tag.empty()) return fail("an element has no name");
-        for (;;) {
-            ws();
-            if (starts("/>")) { i += 2; return true; }
-            if (starts(">")) { ++i; break; }
-            std::string key = name();
-            ws();
-            if (key.empty() || !starts("=")) return fail("an attribute of " + n.tag + " is malformed");
-            ++i;
-            ws();
-            if (i >= t.size() || (t[i] != '"' && t[i] != '\'')) return fail("an attribute of " + n.tag + " has no quotes");
-            size_t end = t.find(t[i], i + 1);
-            if (end == std::string::npos) return fail("an attribute of " + n.tag + " is not closed");
-            n.attrs[key] = decode(t.substr(i + 1, end - i - 1));
-            i = end + 1;
-        }
-        for (;;) {
-            while (i < t.size() && t[i] != '<') ++i;
-            if (!misc()) return false;
-            if (i >= t.size()) return fail("the element " + n.tag + " is not closed");
-            if (starts("</")) {
-                i += 2;
-                if (name() != n.tag) return fail("the end tag of " + n.tag + " does not match");
-                ws();
-                if (!starts(">")) return fail("the end tag of " + n.tag + " is malformed");
-                ++i;
-                return true;
-            }
-            n.kids.emplace_back();
-            if (!element(n.kids.back())) return false;
-        }
-    }
-};
-
 } // namespace
 
 // Reads the APD definitions of the file (see the README, "Bondwire definition files") and checks all of them
@@ -381,15 +288,10 @@ EXPORT int32_t EDBApdBondwireDef_LoadDefinitionsFromFile(void* hDb, const char* 
     const char* fn = "EDBApdBondwireDef_LoadDefinitionsFromFile";
     Obj* db = need(hDb, fn, "Database");
     if (!db) return false;
-    std::string path = cstr(file);
-    std::ifstream in(path, std::ios::binary);
-    if (!in) { error(std::string(fn) + ": cannot read the bondwire definition file " + path); return false; }
-    std::stringstream buf;
-    buf << in.rdbuf();
-    XmlReader reader{buf.str()};
+    std::string path = cstr(file), problem;
     XmlNode root;
     auto bad = [&](const std::string& why) { error(std::string(fn) + ": " + path + ": " + why); return false; };
-    if (!reader.misc() || !reader.element(root)) return bad(reader.problem);
+    if (!read_xml_file(path, root, problem)) return bad(problem);
     if (root.tag != "BondwireDefinitions") return bad("the root element is " + root.tag + ", not BondwireDefinitions");
 
     std::vector<std::pair<std::string, std::string>> defs;

@@ -16,8 +16,6 @@
 #include <algorithm>
 #include <cctype>
 #include <cstring>
-#include <fstream>
-#include <sstream>
 
 enum { Laminate = 0, Overlapping = 1, MultiZone = 2 };
 enum { SignalLayer = 0, DielectricLayer = 1, ConductingLayer = 2 };
@@ -691,63 +689,6 @@ EXPORT bool EDBLayerCollection_AddZoneToLayer(void* h, void* hlyr, int32_t zone,
 
 namespace {
 
-struct Tag {
-    std::string name;
-    std::map<std::string, std::string> attrs;
-    bool closing = false;
-};
-
-std::string decode(const std::string& in)
-{
-    static const std::pair<const char*, char> ents[] = {{"&lt;", '<'}, {"&gt;", '>'}, {"&amp;", '&'}, {"&quot;", '"'}, {"&apos;", '\''}};
-    std::string out;
-    for (size_t k = 0; k < in.size(); ++k) {
-        bool done = false;
-        for (auto& [e, c] : ents)
-            if (in.compare(k, strlen(e), e) == 0) { out += c; k += strlen(e) - 1; done = true; break; }
-        if (!done) out += in[k];
-    }
-    return out;
-}
-
-// The tags of a plain XML text (declarations and comments skipped); false when it is malformed.
-bool read_tags(const std::string& x, std::vector<Tag>& tags)
-{
-    auto ident = [](char c) { return isalnum((unsigned char)c) || c == '_' || c == ':' || c == '-' || c == '.'; };
-    for (size_t i = x.find('<'); i != std::string::npos; i = x.find('<', i)) {
-        if (x.compare(i, 4, "<!--") == 0) { i = x.find("-->", i); if (i == std::string::npos) return false; continue; }
-        if (x.compare(i, 2, "<?") == 0) { i = x.find("?>", i); if (i == std::string::npos) return false; continue; }
-        Tag t;
-        ++i;
-        if (i < x.size() && x[i] == '/') { t.closing = true; ++i; }
-        while (i < x.size() && ident(x[i])) t.name += x[i++];
-        if (t.name.empty()) return false;
-        for (;;) {
-            while (i < x.size() && isspace((unsigned char)x[i])) ++i;
-            if (i >= x.size()) return false;
-            if (x[i] == '>') { ++i; tags.push_back(t); break; }
-            if (x.compare(i, 2, "/>") == 0) {
-                i += 2;
-                tags.push_back(t);
-                tags.push_back(Tag{t.name, {}, true});
-                break;
-            }
-            std::string key;
-            while (i < x.size() && ident(x[i])) key += x[i++];
-            while (i < x.size() && isspace((unsigned char)x[i])) ++i;
-            if (key.empty() || i >= x.size() || x[i] != '=') return false;
-            ++i;
-            while (i < x.size() && isspace((unsigned char)x[i])) ++i;
-            if (i >= x.size() || (x[i] != '"' && x[i] != '\'')) return false;
-            size_t close = x.find(x[i], i + 1);
-            if (close == std::string::npos) return false;
-            t.attrs[key] = decode(x.substr(i + 1, close - i - 1));
-            i = close + 1;
-        }
-    }
-    return true;
-}
-
 bool layer_type(const std::string& name, int32_t& type)
 {
     static const std::map<std::string, int32_t> types = {
@@ -771,47 +712,41 @@ EXPORT bool EDBLayerCollection_ImportFromControlFile(void* h, const char* file, 
     const char* fn = "EDBLayerCollection_ImportFromControlFile";
     Obj* lc = need(h, fn, "LayerCollection");
     if (!lc) return false;
-    std::ifstream in(cstr(file));
-    if (!in) { error(std::string(fn) + ": cannot read " + cstr(file)); return false; }
-    std::stringstream buf;
-    buf << in.rdbuf();
-    std::vector<Tag> tags;
+    XmlNode root;
+    std::string problem;
     auto fail = [&](const std::string& why) { error(std::string(fn) + ": " + cstr(file) + ": " + why); return false; };
-    if (!read_tags(buf.str(), tags)) return fail("the XML is malformed");
-    if (tags.empty() || tags[0].name != "Stackup" || tags[0].closing) return fail("the root element is not Stackup");
+    if (!read_xml_file(cstr(file), root, problem)) return fail(problem);
+    if (root.tag != "Stackup") return fail("the root element is not Stackup");
     static const std::map<std::string, int32_t> modes = {{"Laminate", Laminate}, {"Overlapping", Overlapping}, {"MultiZone", MultiZone}};
     int32_t mode = (int32_t)lc->num("Mode");
-    if (tags[0].attrs.count("Mode")) {
-        auto m = modes.find(tags[0].attrs["Mode"]);
-        if (m == modes.end()) return fail("no mode " + tags[0].attrs["Mode"]);
+    if (root.has("Mode")) {
+        auto m = modes.find(root.attr("Mode"));
+        if (m == modes.end()) return fail("no mode " + root.attr("Mode"));
         mode = m->second;
     }
     std::vector<Obj*> read;
     auto drop = [&](const std::string& why) { for (Obj* l : read) kill(l); return fail(why); };
-    for (size_t k = 1; k < tags.size(); ++k) {
-        Tag& t = tags[k];
-        if (t.closing) continue;
-        auto attr = [&](const char* key, const char* dflt) { return t.attrs.count(key) ? t.attrs[key] : std::string(dflt); };
-        std::string name = attr("Name", "");
-        if (name.empty()) return drop("a " + t.name + " has no name");
+    for (const XmlNode& t : root.kids) {
+        std::string name = t.attr("Name");
+        if (name.empty()) return drop("a " + t.tag + " has no name");
         for (Obj* l : read)
             if (l->name() == name) return drop("the name " + name + " is used twice");
         Obj* l = nullptr;
-        if (t.name == "Layer") {
+        if (t.tag == "Layer") {
             int32_t type;
-            if (!layer_type(attr("Type", "SignalLayer"), type)) return drop("no layer type " + attr("Type", ""));
+            if (!layer_type(t.attr("Type", "SignalLayer"), type)) return drop("no layer type " + t.attr("Type"));
             l = new_layer(fn, name.c_str(), type);
-            l->s["Thickness"] = attr("Thickness", "0");
-            l->s["LowerElev"] = attr("Elevation", "0");
-            l->s["Material"] = attr("Material", "");
-            l->s["FillMaterial"] = attr("FillMaterial", "");
-        } else if (t.name == "ViaLayer") {
+            l->s["Thickness"] = t.attr("Thickness", "0");
+            l->s["LowerElev"] = t.attr("Elevation", "0");
+            l->s["Material"] = t.attr("Material");
+            l->s["FillMaterial"] = t.attr("FillMaterial");
+        } else if (t.tag == "ViaLayer") {
             l = new_layer(fn, name.c_str(), ConductingLayer);
             l->d["Via"] = 1;
-            l->s["UpperRef"] = attr("Upper", "");
-            l->s["LowerRef"] = attr("Lower", "");
-            l->s["Material"] = attr("Material", "");
-        } else return drop("unknown element " + t.name);
+            l->s["UpperRef"] = t.attr("Upper");
+            l->s["LowerRef"] = t.attr("Lower");
+            l->s["Material"] = t.attr("Material");
+        } else return drop("unknown element " + t.tag);
         read.push_back(l);
     }
     for (Obj* l : layers(lc)) kill(l);

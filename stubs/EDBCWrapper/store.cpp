@@ -6,6 +6,7 @@
 #include <cmath>
 #include <cstdio>
 #include <cstdlib>
+#include <cstring>
 #include <filesystem>
 #include <fstream>
 #include <sstream>
@@ -552,6 +553,107 @@ std::vector<int64_t> product_prop_ids(Obj* o, int32_t product)
     for (auto& [key, text] : o->s)
         if (key.compare(0, prefix.size(), prefix) == 0) ids.push_back(std::stoll(key.substr(prefix.size())));
     return ids;
+}
+
+// ---------------------------------------------------------------- XML files
+
+namespace {
+
+struct XmlReader {
+    std::string t;
+    size_t i = 0;
+    std::string problem;
+
+    bool fail(const std::string& why) { if (problem.empty()) problem = why + " at offset " + std::to_string(i); return false; }
+    void ws() { while (i < t.size() && isspace((unsigned char)t[i])) ++i; }
+    bool starts(const char* s) const { return t.compare(i, strlen(s), s) == 0; }
+    bool skip_to(const char* end)
+    {
+        size_t k = t.find(end, i);
+        if (k == std::string::npos) return fail(std::string("no ") + end);
+        i = k + strlen(end);
+        return true;
+    }
+    // Declarations, comments and processing instructions between elements.
+    bool misc()
+    {
+        for (;;) {
+            ws();
+            if (starts("<?")) { if (!skip_to("?>")) return false; }
+            else if (starts("<!--")) { if (!skip_to("-->")) return false; }
+            else if (starts("<!")) { if (!skip_to(">")) return false; }
+            else return true;
+        }
+    }
+    std::string name()
+    {
+        size_t k = i;
+        while (i < t.size() && (isalnum((unsigned char)t[i]) || t[i] == '_' || t[i] == '-' || t[i] == '.' || t[i] == ':')) ++i;
+        return t.substr(k, i - k);
+    }
+    static std::string decode(const std::string& s)
+    {
+        static const std::pair<const char*, char> ents[] = {{"&lt;", '<'}, {"&gt;", '>'}, {"&amp;", '&'}, {"&quot;", '"'}, {"&apos;", '\''}};
+        std::string out;
+        for (size_t k = 0; k < s.size(); ++k) {
+            bool done = false;
+            for (auto& e : ents)
+                if (s.compare(k, strlen(e.first), e.first) == 0) { out += e.second; k += strlen(e.first) - 1; done = true; break; }
+            if (!done) out += s[k];
+        }
+        return out;
+    }
+    bool element(XmlNode& n)
+    {
+        if (!starts("<")) return fail("an element is missing");
+        ++i;
+        n.tag = name();
+        if (n.tag.empty()) return fail("an element has no name");
+        for (;;) {
+            ws();
+            if (starts("/>")) { i += 2; return true; }
+            if (starts(">")) { ++i; break; }
+            std::string key = name();
+            ws();
+            if (key.empty() || !starts("=")) return fail("an attribute of " + n.tag + " is malformed");
+            ++i;
+            ws();
+            if (i >= t.size() || (t[i] != '"' && t[i] != '\'')) return fail("an attribute of " + n.tag + " has no quotes");
+            size_t end = t.find(t[i], i + 1);
+            if (end == std::string::npos) return fail("an attribute of " + n.tag + " is not closed");
+            n.attrs[key] = decode(t.substr(i + 1, end - i - 1));
+            i = end + 1;
+        }
+        for (;;) {
+            while (i < t.size() && t[i] != '<') ++i;
+            if (!misc()) return false;
+            if (i >= t.size()) return fail("the element " + n.tag + " is not closed");
+            if (starts("</")) {
+                i += 2;
+                if (name() != n.tag) return fail("the end tag of " + n.tag + " does not match");
+                ws();
+                if (!starts(">")) return fail("the end tag of " + n.tag + " is malformed");
+                ++i;
+                return true;
+            }
+            n.kids.emplace_back();
+            if (!element(n.kids.back())) return false;
+        }
+    }
+};
+
+} // namespace
+
+bool read_xml_file(const std::string& path, XmlNode& root, std::string& problem)
+{
+    std::ifstream in(path, std::ios::binary);
+    if (!in) { problem = "cannot read the file"; return false; }
+    std::stringstream buf;
+    buf << in.rdbuf();
+    XmlReader reader{buf.str()};
+    bool ok = reader.misc() && reader.element(root);
+    problem = reader.problem;
+    return ok;
 }
 
 // ---------------------------------------------------------------- save and load

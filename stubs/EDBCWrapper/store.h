@@ -101,6 +101,17 @@ std::vector<int64_t> product_prop_ids(Obj* o, int32_t product);
 Obj* layout_of_cell(Obj* cell);                                      // cell.cpp
 Obj* layout_layer(Obj* layout, const std::string& name);            // layers.cpp
 
+// An element of the stand-in's own XML files (control and definition files): tag, attributes, child elements.
+struct XmlNode {
+    std::string tag;
+    std::map<std::string, std::string> attrs;
+    std::vector<XmlNode> kids;
+    std::string attr(const std::string& k, const std::string& dflt = "") const { auto it = attrs.find(k); return it == attrs.end() ? dflt : it->second; }
+    bool has(const std::string& k) const { return attrs.count(k) > 0; }
+};
+// Reads the root element of the file; false with the problem when the file is missing or malformed.
+bool read_xml_file(const std::string& path, XmlNode& root, std::string& problem);
+
 // Save and load of a whole database
 bool save_database(Obj* db, const std::string& folder);
 Obj* load_database(const std::string& folder);
