@@ -363,7 +363,7 @@ EXPORT bool EDBTerm_GetProductSolverNames(void* h, int32_t product, StrCb cb)
 
 // Every port (a port boundary that is no reference terminal) whose reference terminal is on no net is named;
 // true when there is none.
-EXPORT bool EDBLayout_ArePortReferenceTerminalsConnected(void* h, StrCb cb)
+EXPORT int32_t EDBLayout_ArePortReferenceTerminalsConnected(void* h, StrCb cb)
 {
     LOCK;
     Obj* layout = need(h, "EDBLayout_ArePortReferenceTerminalsConnected", "Layout");
