@@ -40,6 +40,10 @@ namespace Melmedex.Prireza.Tests
             Assert.True(db.GetProductProperty(ProductId.Designer, 7, out string prop));
             Assert.Equal("seven", prop);
             Assert.Equal(new[] { 7 }, db.GetProductPropertyIds(ProductId.Designer));
+            db.GetVersion(out int major, out int minor);
+            Assert.Equal("1.0", major + "." + minor);
+            Assert.Equal("2.1", Database.GetVersionByRelease("2.1"));
+            Database.SetRunAsStandAlone(true);
             Assert.True(Database.FindById(db.GetId()).IsSameAs(db));
             Assert.True(Database.Attach((ulong)db.EDBHandle.ToInt64()).IsSameAs(db));
             Assert.True(db.Close());
