@@ -24,9 +24,14 @@ namespace Melmedex.Prireza.Tests
                 Assert.True(Directory.Exists(t.Folder));
                 Cell.Create(t.Db, CellType.FootprintCell, "fp");
                 t.Db.SetSource("src");
+                t.Db.SetSourceVersion("9.1");
                 t.Db.SetProductProperty(ProductId.Designer, 7, "seven");
                 Assert.Equal(t.Folder, t.Db.GetDirectory());
                 Assert.True(t.Db.Save());
+                Database saved = Database.Open(t.Folder, false);
+                Assert.Equal(new[] { "main" }, saved.CircuitCells.Select(c => c.GetName()));
+                Assert.False(saved.IsReadOnly());
+                Assert.True(saved.Close());
                 Assert.True(t.Db.SaveAs(copyFolder));
                 Assert.Equal(copyFolder, t.Db.GetDirectory());
             }
@@ -36,7 +41,7 @@ namespace Melmedex.Prireza.Tests
             Assert.True(db.IsReadOnly());
             Assert.Equal(new[] { "main" }, db.CircuitCells.Select(c => c.GetName()));
             Assert.Equal(new[] { "fp" }, db.FootprintCells.Select(c => c.GetName()));
-            Assert.Equal("src", db.GetSource());
+            Assert.Equal(("src", "9.1"), (db.GetSource(), db.GetSourceVersion()));
             Assert.True(db.GetProductProperty(ProductId.Designer, 7, out string prop));
             Assert.Equal("seven", prop);
             Assert.Equal(new[] { 7 }, db.GetProductPropertyIds(ProductId.Designer));
@@ -88,6 +93,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Contains("dup", ex.Message);
             Cell gone = Cell.Create(t.Db, CellType.CircuitCell, "gone");
             Assert.True(gone.Delete());
+            Assert.False(gone.Delete());                                            // a second delete is silent
             Assert.Throws<EDBErrorException>(() => gone.GetName());
             string empty = Path.Combine(Path.GetTempPath(), "edbtest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(empty);
@@ -135,6 +141,10 @@ namespace Melmedex.Prireza.Tests
             t.Cell.SetSuppressPads(true);
             t.Cell.SetDesignMode(2);
             Assert.True(t.Cell.IsBlackBox() && t.Cell.GetSuppressPads() && !t.Cell.GetAntiPadsAlwaysOn());
+            Assert.True(t.Cell.SetAntiPadsAlwaysOn(true) && t.Cell.GetAntiPadsAlwaysOn());
+            Assert.True(t.Cell.SetProductProperty(ProductId.Designer, 3, "three"));
+            Assert.True(t.Cell.GetProductProperty(ProductId.Designer, 3, out string prop) && prop == "three");
+            Assert.Equal(new[] { 3 }, t.Cell.GetProductPropertyIds(ProductId.Designer));
             Assert.False(t.Cell.IsFootprint() || t.Cell.IsSymbolicFootprint());
             Assert.Equal(2, t.Cell.GetDesignMode());
             Assert.True(t.Cell.GetDatabase().IsSameAs(t.Db));
@@ -165,7 +175,12 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(new[] { "h1", "d1" }, setups.Select(s => s.GetName()));
             Assert.Equal(new[] { SimulationSetupType.kHFSS, SimulationSetupType.kSIWaveDCIR }, setups.Select(s => s.GetType()));
             Assert.False(((HFSSSimulationSetup)setups[0]).GetSimSetupInfo().SimulationSettings.Enabled);
-            Assert.False(t.Cell.Validate("h1"));
+            Assert.False(t.Cell.Validate("h1"));                                    // no layers, no nets
+            var lc = new LayerCollection();
+            lc.AddLayerTop(new StackupLayer("top", LayerType.SignalLayer, new Value("35um"), new Value(0), "copper"));
+            Assert.True(t.Layout.SetLayerCollection(lc));
+            Net.Create(t.Layout, "n");
+            Assert.True(t.Cell.Validate("h1") && !t.Cell.Validate("none"));
             Assert.True(t.Cell.DeleteSimulationSetup("h1"));
             Assert.Equal(new[] { "d1" }, t.Cell.SimulationSetups.Select(s => s.GetName()));
             Assert.False(t.Cell.AddSimulationSetup(new HFSSSimulationSetup(new SimSetupInfo<HFSSSimulationSettings> { Name = "" })));

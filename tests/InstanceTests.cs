@@ -169,10 +169,14 @@ namespace Melmedex.Prireza.Tests
         public void PackageDefinitionsKeepBoundaryThermalValuesAndHeatSink()
         {
             using var t = new TestDb();
+            ulong before = Group.Create(t.Layout, "g").GetId();
             var pkg = PackageDef.Create(t.Db, "BGA");
             var other = PackageDef.Create(t.Db, "QFN");
+            ulong after = Group.Create(t.Layout, "g2").GetId();
             Assert.True(PackageDef.FindByName(t.Db, "BGA").IsSameAs(pkg));
-            Assert.True(PackageDef.FindById(t.Db, Group.Create(t.Layout, "g").GetId()).IsNull());
+            Assert.True(PackageDef.FindById(t.Db, before).IsNull());
+            // the ids made in between: exactly one finds pkg
+            Assert.Single(Enumerable.Range(1, (int)(after - before)).Select(i => PackageDef.FindById(t.Db, before + (ulong)i)), p => !p.IsNull() && p.IsSameAs(pkg));
             Assert.Throws<EDBErrorException>(() => pkg.SetName("QFN"));
             Assert.True(pkg.SetName("BGA1"));
 
@@ -320,8 +324,8 @@ namespace Melmedex.Prireza.Tests
             var vr = VoltageRegulator.Create(t.Layout, "VR1", true, new Value("1.8V"), new Value(2), new Value(5));
             Assert.Equal(("VR1", true, 1.8, 2.0, 5.0), (vr.GetName(), vr.IsActive(), vr.GetVoltage().ToDouble(),
                 vr.GetLoadRegulationCurrent().ToDouble(), vr.GetLoadRegulationPercent().ToDouble()));
-            Assert.True(vr.SetName("VR_core") && vr.SetIsActive(false) && vr.SetVoltage(0.9) && vr.SetLoadRegulationPercent(1));
-            Assert.Equal(("VR_core", false, 0.9, 1.0), (vr.GetName(), vr.IsActive(), vr.GetVoltage().ToDouble(), vr.GetLoadRegulationPercent().ToDouble()));
+            Assert.True(vr.SetName("VR_core") && vr.SetIsActive(false) && vr.SetVoltage(0.9) && vr.SetLoadRegulationCurrent(3) && vr.SetLoadRegulationPercent(1));
+            Assert.Equal(("VR_core", false, 0.9, 3.0, 1.0), (vr.GetName(), vr.IsActive(), vr.GetVoltage().ToDouble(), vr.GetLoadRegulationCurrent().ToDouble(), vr.GetLoadRegulationPercent().ToDouble()));
             var p = Pin(t.Layout, n, "P1");
             var q = Pin(t.Layout, n, "P2");
             Assert.True(vr.SetPosRemoteSensePin(p) && vr.SetNegRemoteSensePin(q));

@@ -283,8 +283,21 @@ namespace Melmedex.Prireza.Tests
             Net n1 = Net.Create(t.Layout, "N1");
             Rectangle r = Rect(t.Layout, "TOP", n1, 0, 0, 1, 1);
             PadstackInstance via = Via(t, n1, "V1", 3, 0);
+            var (u1, _, _) = Placed(t);
+            Assert.True(u1.Set3DTransformation(new Point3DData(0, 0, 0), new Point3DData(0, 0, 0), new Point3DData(0, 0, 1), new Value(0), new Point3DData(0, 0, 1 * mm)));
+            var can = Structure3D.Create(t.Layout, "can");
+            Assert.True(can.SetThickness(new Value("0.1mm")));
+            string file = System.IO.Path.GetTempFileName();
+            var mcad = McadModel.CreateStride(t.Layout, file);
+            Assert.True(mcad.SetOrigin(1 * mm, 0, 0));
 
             Assert.True(t.Db.Scale(2));
+            System.IO.File.Delete(file);
+            // cell instance location and 3D offset, 3D structure thickness, MCAD origin
+            Assert.True(u1.GetLocation(out double ux, out _));
+            Assert.True(u1.Get3DTransformation(out _, out _, out _, out _, out Point3DData loc));
+            Assert.Equal((20 * mm, 2 * mm), (ux, Math.Round(loc.Z.ToDouble(), 12)));
+            Assert.Equal((0.2 * mm, 2 * mm), (Math.Round(can.GetThickness(), 12), (double)mcad.GetOrigin().X));
             Assert.True(r.GetParameters(out _, out _, out _, out double x1, out double y1, out _, out _));
             Assert.Equal(2 * mm, x1, 12);
             Assert.True(via.GetPositionAndRotation(out PointData at, out _));

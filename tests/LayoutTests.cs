@@ -45,6 +45,7 @@ namespace Melmedex.Prireza.Tests
 
             Net b = Net.FindByName(t.Layout, "b");
             Assert.True(b.GetLayout().IsSameAs(t.Layout));
+            Assert.False(b.GetLayout().IsSameAs(Cell.Create(t.Db, CellType.CircuitCell, "other").GetLayout()));
             b.Delete();
             b.Delete();                                             // a second delete is silent
             Assert.Equal(new[] { "a", "c" }, Names(nets));          // also from a list taken before

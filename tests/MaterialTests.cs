@@ -246,6 +246,8 @@ namespace Melmedex.Prireza.Tests
             film.GetProperty(MaterialPropertyId.Permittivity, 2, 0, out double e2);
             film.GetDimensions(MaterialPropertyId.Conductivity, out int rows, out int cols);
             Assert.Equal((3.1, 3, 3), (e2, rows, cols));
+            Assert.True(t.Db.ImportMaterialFromControlFile(file, "", true));                // takes the place of its namesakes
+            Assert.Equal(new[] { "old", "FR4", "film" }, t.Db.MaterialDefs.Select(m => m.GetName()));
 
             Assert.True(t.Db.ImportMaterialFromControlFile(file, "", false));
             Assert.Equal(new[] { "FR4", "film" }, t.Db.MaterialDefs.Select(m => m.GetName()));

@@ -305,6 +305,8 @@ namespace Melmedex.Prireza.Tests
 
             var tt = TerminalInstanceTerminal.Create(t.Layout, net, "TI1", ti);
             Assert.Equal(ti.GetId(), tt.GetTerminalInstance().GetId());
+            Assert.True(tt.SetTerminalInstance(ti2));
+            Assert.Equal(ti2.GetId(), tt.GetTerminalInstance().GetId());
             Assert.IsType<TerminalInstanceTerminal>(Terminal.FindByName(t.Layout, "TI1"));
 
             // The reference layer by name, in the layout that the cell instance U1 leads to.

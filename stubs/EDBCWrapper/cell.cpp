@@ -32,7 +32,8 @@ EXPORT void* EDBCell_FindById(void* hdb, int32_t type, int32_t id)
     return nullptr;
 }
 
-EXPORT bool EDBCell_Delete(void* h) { LOCK; Obj* c = need(h, "EDBCell_Delete", "Cell"); kill(c); return c != nullptr; }
+// A null, deleted or repeated handle is no cell to delete: false, with no message.
+EXPORT bool EDBCell_Delete(void* h) { LOCK; Obj* c = live(h); kill(c); return c != nullptr; }
 EXPORT void* EDBCell_GetVariableServer(void* h) { LOCK; Obj* c = need(h, "EDBCell_GetVariableServer", "Cell"); return c ? variable_server(c) : nullptr; }
 EXPORT void* EDBCell_GetLayout(void* h, bool flattened) { LOCK; return layout_of_cell(need(h, "EDBCell_GetLayout", "Cell")); }
 EXPORT void* EDBCell_GetDatabase(void* h) { LOCK; Obj* c = need(h, "EDBCell_GetDatabase", "Cell"); return c ? ancestor(c, "Database") : nullptr; }

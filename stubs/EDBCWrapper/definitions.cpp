@@ -138,31 +138,7 @@ EXPORT bool EDBPackageDef_GetHeatSink(void* h, void** thickness, void** spacing,
     return true;
 }
 
-EXPORT bool EDBPackageDef_GetProductProperty(void* h, int32_t product, int32_t attr, StrCb cb)
-{
-    LOCK;
-    Obj* def = need_pkg(h, "EDBPackageDef_GetProductProperty");
-    std::string text;
-    bool found = def && get_product_prop(def, product, attr, text);
-    ret_str(cb, text);
-    return found;
-}
-
-EXPORT bool EDBPackageDef_SetProductProperty(void* h, int32_t product, int32_t attr, const char* text)
-{
-    LOCK;
-    Obj* def = need_pkg(h, "EDBPackageDef_SetProductProperty");
-    if (def) set_product_prop(def, product, attr, cstr(text));
-    return def != nullptr;
-}
-
-EXPORT bool EDBPackageDef_GetProductPropertyIds(void* h, int32_t product, LongVecCb cb)
-{
-    LOCK;
-    Obj* def = need_pkg(h, "EDBPackageDef_GetProductPropertyIds");
-    ret_longs(cb, def ? product_prop_ids(def, product) : std::vector<int64_t>());
-    return def != nullptr;
-}
+PRODUCT_PROPS(EDBPackageDef, "PackageDef")
 
 EXPORT void EDBPackageDef_Cleanup(void* h) {}
 IS_SAME(EDBPackageDef_IsSameAs, bool)
@@ -274,10 +250,6 @@ EXPORT bool EDBJedec5BondwireDef_SetParameters(void* h, void* ttd, void* dpa, vo
 }
 
 // ---------------------------------------------------------------- bondwire definition files
-
-namespace {
-
-} // namespace
 
 // Reads the APD definitions of the file (see the README, "Bondwire definition files") and checks all of them
 // before it changes the database: a definition of a name that an APD definition of the database has gives

@@ -49,8 +49,8 @@
 // are copied when their position is inside; without a polygon everything of those nets is copied.
 // Database.Scale multiplies, in every cell's layout: polygon data points and arc heights, the primitives' lengths
 // and positions, padstack instance positions, hole and back-drill sizes, hierarchy object offsets (and the 3D
-// anchor, axis and offset of cell instances), point terminal positions and de-embedding lengths, edge points,
-// and the stackup's thicknesses and lower elevations.
+// anchor, axis and offset of cell instances), MCAD model origins, 3D structure thicknesses, point terminal
+// positions and de-embedding lengths, edge points, and the stackup's thicknesses and lower elevations.
 #include "geometry.h"
 
 #include <algorithm>
@@ -1254,6 +1254,10 @@ static void scale_obj(Obj* o, double f)
     } else if (o->kind == "Layer") {
         scale_text(o, "Thickness", f);
         scale_text(o, "LowerElev", f);
+    } else if (o->kind == "Structure3D") {
+        scale_text(o, "Thickness", f);
+    } else if (o->kind == "McadModel") {
+        for (const char* k : {"OriginX", "OriginY", "OriginZ"}) o->d[k] *= f;
     }
     if (obj_type(o) == OT_Group || obj_type(o) == OT_CellInstance) {
         scale_text(o, "XOffset", f);
