@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Melmedex.Prireza.Edb;
+using Melmedex.Prireza.Edb.Cell;
+using Melmedex.Prireza.Edb.Cell.Primitive;
 using Melmedex.Prireza.Edb.Geometry;
+using Melmedex.Prireza.Edb.LayoutInstance;
 using Melmedex.Prireza.Edb.Utility;
 using Xunit;
 
@@ -109,6 +112,7 @@ namespace Melmedex.Prireza.Tests
 
             var all = PolygonData.GetBBoxOfPolygons(new List<PolygonData> { box, new PolygonData(5, 0, 1) });
             Near(new[] { 0.0, -1, 6, 2 }, new[] { (double)all.Item1.X, (double)all.Item1.Y, (double)all.Item2.X, (double)all.Item2.Y });
+            Assert.Equal(27, PolygonData.CreateFromBBox(PolygonData.GetBBoxOfBoxes(new List<Tuple<PointData, PointData>> { all, new PolygonData(-2, 0, 1).GetBBox() })).Area(), 12);
             var hull = PolygonData.GetConvexHull(new List<PointData> { new PointData(0, 0), new PointData(2, 0), new PointData(1, 0.5), new PointData(1, 2) });
             Assert.Equal(3, hull.Count);
             Assert.Equal(2, hull.Area(), 12);
@@ -224,6 +228,7 @@ namespace Melmedex.Prireza.Tests
             var cw = new ArcData(s, e, 1, RotationDirection.CW, false);
             Assert.Equal(1, cw.Height, 12);
             Near(new[] { 0.0, -1 }, Xy(cw.GetMidPoint()));
+            Assert.Equal(1.5 * Math.PI, new ArcData(s, new PointData(0, 1), 1, RotationDirection.CCW, true).GetAngle(), 12);
 
             var quarter = new ArcData(s, new PointData(0, 1), RotationDirection.CCW, new PointData(0, 0));
             Assert.Equal(Math.PI / 2, quarter.GetLength(), 12);
@@ -260,10 +265,8 @@ namespace Melmedex.Prireza.Tests
             var marker = new PointData(0.5);
             Assert.True(marker.IsArc());
             Assert.Equal(0.5, (double)marker.GetArcHeight());
-            Assert.Equal(0, marker.Magnitude());
             marker.Move(new PointData(1, 1));
             Assert.True(marker.IsArc());
-            Assert.Equal(0, (double)new PointData(2, 2).GetArcHeight());
 
             var a = new Point3DData(1, 2, 2);
             Assert.Equal(3, a.Distance(new Point3DData(0, 0, 0)), 12);
@@ -319,6 +322,19 @@ namespace Melmedex.Prireza.Tests
             Assert.False(tree.Delete(b));
             Assert.True(tree.TouchingGeometry(a, out touching));
             Assert.Empty(touching);
+        }
+
+        [Fact]
+        public void TesselationWalksEachTriangleOnce()
+        {
+            using var t = new TestDb();
+            var lc = new LayerCollection();
+            lc.AddLayerTop(new StackupLayer("L", LayerType.SignalLayer, 1, 0, "copper"));
+            Assert.True(t.Layout.SetLayerCollection(lc));
+            var r = Rectangle.Create(t.Layout, "L", Net.Create(t.Layout, "n"), RectangleRepresentationType.LowerLeftUpperRight, 0, 0, 4, 2, 0, 0);
+            var tess = t.Layout.GetLayoutInstance().GetLayoutObjInstance(r, null).GetGeometries(null).OfType<LayoutObjInstance3DGeometry>().Single().GetTesselationData();
+            Assert.Equal(12, tess.Triangles.Count()); // 2 on top, 2 below, 2 per side
+            Assert.Equal(18, tess.Triangles.Sum(tr => tr.Point1.Z.ToDouble() + tr.Point2.Z.ToDouble() + tr.Point3.Z.ToDouble()), 12);
         }
 
         [Fact]

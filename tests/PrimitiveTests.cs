@@ -110,6 +110,11 @@ namespace Melmedex.Prireza.Tests
             Assert.True(p.SetMiterRatio(1.5));
             Assert.Equal(1.5, p.GetMiterRatio());
             Assert.Equal(1.5, p.GetMiterRatioValue().ToDouble());
+            // A mitred corner reaches out from its vertex at most the ratio times the half width; a sharp one to its tip.
+            Assert.True(p.SetMiterRatio(1) && p.SetCenterLine(Line(0, 0, 10, 0, 10, 10)));
+            Assert.Equal(39 + Math.Sqrt(0.5), p.GetPolygonData().Area(), 6);
+            Assert.True(p.SetCornerStyle(PathCornerStyle.SharpCorner));
+            Assert.Equal(40, p.GetPolygonData().Area(), 6);
             Assert.True(p.SetCenterLine(Line(0, 0, 10, 0)));
             Assert.Equal(20, p.GetPolygonData().Area(), 6);
 

@@ -107,8 +107,8 @@ namespace Melmedex.Prireza.Tests
             var vs = t.Cell.GetVariableServer();
             Assert.True(vs.AddVariable("h", new Value("30um")));
             Assert.True(vs.AddVariable("core_mat", new Value("FR4")));
-            var l = new StackupLayer("L", LayerType.SignalLayer, new Value("h*2"), 0, "core_mat");
-            Assert.True(l.SetName("S1") && l.SetTopBottomAssociation(TopBottomAssociation.BottomAssociated));
+            var l = new StackupLayer("L", LayerType.DielectricLayer, new Value("h*2"), new Value("h"), "core_mat");
+            Assert.True(l.SetName("S1") && l.SetLayerType(LayerType.SignalLayer) && l.SetTopBottomAssociation(TopBottomAssociation.BottomAssociated));
             Assert.True(l.SetColor(0x99, 0x66, 0x33) && l.SetVisibilityMask(0x5) && l.SetLocked(true));
             Assert.True(l.SetTransparency(40) && l.SetDrawOverride(DrawOverride.Wireframe));
             Assert.True(l.SetProductProperty(ProductId.Designer, 3, "p3"));
@@ -132,6 +132,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal("p3", p3);
             Assert.Equal((60 * um, "h*2"), (got.GetThickness(), got.GetThicknessValue().ToString()));
             Assert.Equal(60 * um, got.GetThicknessValue().ToDouble(), 12);
+            Assert.Equal((LayerType.SignalLayer, 30 * um, "h"), (got.GetLayerType(), got.GetLowerElevation(), got.GetLowerElevationValue().ToString()));
             Assert.Equal(("FR4", "core_mat", "air"), (got.GetMaterial(), got.GetMaterial(false), got.GetFillMaterial()));
             Assert.True(got.GetNegative() && got.IsEtchFactorEnabled() && got.IsRoughnessEnabled() && got.GetUseSolverProperties());
             Assert.Equal(2.5, got.GetEtchFactor().ToDouble());
@@ -226,6 +227,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal((400.0, 35.0, "mix"), (Math.Round(dm.GetThickness() / um, 6), Math.Round(dm.GetLowerElevation() / um, 6), dm.GetMaterial()));
             Assert.Throws<EDBErrorException>(() => lc.MergeDielectrics(t.Layout, "D2", "DM", DielectricMergingMethod.WeightedAverage, "X", "mix"));
 
+            Assert.True(lc.SimplifyDielectricsForPhi(t.Db, 5 * um) && Stack(lc).Count == 6);
             Assert.True(lc.SimplifyDielectricsForPhi(t.Db, 50 * um));
             var layers = Stack(lc);
             Assert.Equal("TOP,D2,MID,DM,BOT", Names(layers));
