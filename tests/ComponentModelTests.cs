@@ -29,6 +29,7 @@ namespace Melmedex.Prireza.Tests
             var prop = new RLCComponentProperty();
             Assert.True(prop.SetPackageMountingOffset("0.05mm"));
             Assert.True(prop.SetEnabled(true));
+            Assert.True(prop.SetPackageDef(PackageDef.Create(t.Db, "pkg0402")));
             var model = new PinPairModel();
             model.SetPinPairRlc(new PinPair("1", "2"), new Rlc(0, false, 0, false, "100nF", true, false));
             Assert.True(prop.SetModel(model));
@@ -38,7 +39,7 @@ namespace Melmedex.Prireza.Tests
             var got = Assert.IsType<RLCComponentProperty>(comp.GetComponentProperty());
             Assert.True(got.IsEnabled());
             Assert.Equal("0.05mm", got.GetPackageMountingOffset().ToString());
-            Assert.True(got.GetPackageDef().IsNull());
+            Assert.Equal("pkg0402", got.GetPackageDef().GetName());
             var gotModel = Assert.IsType<PinPairModel>(got.GetModel());
             Assert.Equal(1e-7, gotModel.GetPinPairRlc(new PinPair("1", "2")).C.ToDouble(), 15);
             Assert.Throws<ReadOnlyModificationAttemptException>(() => got.SetModel(new NetlistModel()));
@@ -66,7 +67,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(DieType.NoDie, ic.GetDieProperty().GetType());
 
             var die = new DieProperty();
-            die.SetType(DieType.FlipChip);
+            die.SetType(DieType.WireBond);
             die.SetOrientation(DieOrientation.ChipDown);
             die.SetHeight("0.1mm");
             var ball = new SolderBallProperty();
@@ -82,11 +83,11 @@ namespace Melmedex.Prireza.Tests
             Assert.True(ic.SetDieProperty(die));
             Assert.True(ic.SetSolderBallProperty(ball));
             Assert.True(ic.SetPortProperty(port));
-            die.SetType(DieType.WireBond);
+            die.SetType(DieType.FlipChip);
             ball.SetMaterialName("copper");
 
             var gotDie = ic.GetDieProperty();
-            Assert.Equal(DieType.FlipChip, gotDie.GetType());
+            Assert.Equal(DieType.WireBond, gotDie.GetType());
             Assert.Equal(DieOrientation.ChipDown, gotDie.GetOrientation());
             Assert.Equal(1e-4, gotDie.GetHeight(), 12);
             Assert.Equal("0.1mm", gotDie.GetHeightValue().ToString());
@@ -113,6 +114,9 @@ namespace Melmedex.Prireza.Tests
             var editable = gotBall.Clone();
             Assert.True(editable.SetShape(SolderballShape.Cylinder));
             Assert.Equal(SolderballShape.Spheroid, gotBall.GetShape());
+            Assert.True(gotDie.Clone().SetType(DieType.NoDie));
+            Assert.True(gotPort.Clone().SetReferenceSizeAuto(false));
+            Assert.Equal((DieType.WireBond, true), (gotDie.GetType(), gotPort.GetReferenceSizeAuto()));
         }
 
         [Fact]
@@ -291,6 +295,7 @@ namespace Melmedex.Prireza.Tests
             var copy = s.Clone();
             Assert.True(copy.SetUseReciprocal(false));
             Assert.True(copy.SetSolverType(SolverType.HSpice));
+            Assert.Equal(SolverType.HSpice, copy.GetSolverType());
             Assert.True(s.GetUseReciprocal());
             Assert.Equal(SolverType.Nexxim, s.GetSolverType());
             Assert.Equal(6, copy.GetDCBehavior());
@@ -367,7 +372,7 @@ namespace Melmedex.Prireza.Tests
             Assert.IsType<DynamicLinkComponentModel>(models[1]);
             Assert.True(ComponentModel.FindByName(def, "link").IsSameAs(link));
             Assert.Equal(ComponentModelType.DynamicLinkComponentModel, ComponentModel.FindByName(def, "link").GetComponentModelType());
-            Assert.True(ComponentModel.FindById(def, nport.GetId()).IsSameAs(nport));
+            Assert.True(ComponentModel.FindById(def, link.GetId()).IsSameAs(link));
             Assert.True(NPortComponentModel.FindByName(def, "sparam").IsSameAs(nport));
             Assert.True(NPortComponentModel.FindByName(def, "link").IsNull());
             Assert.True(DynamicLinkComponentModel.FindById(def, link.GetId()).IsSameAs(link));

@@ -212,6 +212,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(new[] { typeof(Group), typeof(PadstackInstance), typeof(PinGroup) },
                 g.LayoutObjs.Select(m => m.GetType()).OrderBy(ty => ty.Name));
             Assert.True(Same(pin.GetGroup(), g));
+            Assert.True(pin.GetComponent().IsNull());
             Assert.True(Pin(t, b, "P2").GetGroup().IsNull());
 
             // A group cannot end up inside itself.
@@ -281,6 +282,13 @@ namespace Melmedex.Prireza.Tests
             Assert.True(p2.IsInPinGroup(other));
             Assert.False(p1.IsInPinGroup(pg));
             Assert.Equal(new[] { "PG", "other" }, p2.GetPinGroups().Select(g => g.GetName()));
+
+            // A saved and reopened database keeps its pin groups' pins.
+            Assert.True(t.Db.Save());
+            Database again = Database.Open(t.Folder, true);
+            Layout reopened = again.CircuitCells.Single().GetLayout();
+            Assert.Equal(new[] { "P2" }, PinGroup.FindByName(reopened, "PG").GetPins().Select(p => p.GetName()));
+            again.Close();
 
             // Pins of another layout, or objects that are no padstack instance, are refused.
             using var t2 = new TestDb();

@@ -192,6 +192,8 @@ namespace Melmedex.Prireza.Tests
             Assert.True(inst.SetHoleOverride(true, new Value("0.1mm")));
             Assert.True(inst.GetHoleOverride(out double hole));
             Assert.Equal(1e-4, hole, 12);
+            Assert.True(inst.SetHoleOverride(false, 2e-4));
+            Assert.False(inst.GetHoleOverride(out _));
             Assert.False(inst.IsLayoutPin());
             Assert.True(inst.SetIsLayoutPin(true));
             Assert.True(inst.IsLayoutPin());
