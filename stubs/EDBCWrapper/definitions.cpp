@@ -52,7 +52,7 @@ EXPORT void* EDBPackageDef_Create(void* hDb, const char* name)
     return need(hDb, fn, "Database") ? create_named(hDb, fn, "PackageDef", name) : nullptr;
 }
 
-EXPORT void* EDBPackageDef_FindByName(void* hDb, const char* name) { LOCK; return find_kid(need(hDb, "EDBPackageDef_FindByName", "Database"), "PackageDef", cstr(name)); }
+FIND_NAMED(EDBPackageDef_FindByName, "Database", "PackageDef")
 
 EXPORT void* EDBPackageDef_FindByEDBUId(void* hDb, uint64_t id)
 {

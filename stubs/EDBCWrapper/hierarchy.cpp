@@ -114,11 +114,7 @@ EXPORT void* EDBComponentDef_Create(void* hDb, const char* name, void* hCell)
     return def;
 }
 
-EXPORT void* EDBComponentDef_FindByName(void* hDb, const char* name)
-{
-    LOCK;
-    return find_kid(need(hDb, "EDBComponentDef_FindByName", "Database"), "ComponentDef", cstr(name));
-}
+FIND_NAMED(EDBComponentDef_FindByName, "Database", "ComponentDef")
 
 EXPORT bool EDBComponentDef_Delete(void* h)
 {

@@ -213,7 +213,7 @@ EXPORT void* EDBLayer_Clone(void* h, int32_t copyID)
 // Cleanup frees only a free layer: one in a collection belongs to it.
 EXPORT void EDBLayer_Cleanup(void* h) { LOCK; if (Obj* l = live(h); l && !l->owner) kill(l); }
 
-EXPORT void* EDBLayer_FindByName(void* hlc, const char* name) { LOCK; return find_kid(need(hlc, "EDBLayer_FindByName", "LayerCollection"), "Layer", cstr(name)); }
+FIND_NAMED(EDBLayer_FindByName, "LayerCollection", "Layer")
 GET_STR(EDBLayer_GetName, bool, "Layer", "Name")
 GET_NUM(EDBLayer_GetLayerId, int32_t, "Layer", "LayerId")
 

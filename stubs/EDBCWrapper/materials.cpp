@@ -170,11 +170,7 @@ EXPORT void* EDBMaterialDef_Create(void* hdb, const char* name)
     return create_named(hdb, "EDBMaterialDef_Create", "MaterialDef", name);
 }
 
-EXPORT void* EDBMaterialDef_FindByName(void* hdb, const char* name)
-{
-    LOCK;
-    return find_kid(need(hdb, "EDBMaterialDef_FindByName", "Database"), "MaterialDef", cstr(name));
-}
+FIND_NAMED(EDBMaterialDef_FindByName, "Database", "MaterialDef")
 
 EXPORT bool EDBMaterialDef_Delete(void* h) { LOCK; Obj* m = live(h); kill(m); return m != nullptr; }
 // A material belongs to its database: the finalizer of a wrapper leaves it there.
@@ -601,11 +597,7 @@ EXPORT void* EDBDatasetDef_Create(void* hdb, const char* name)
     return db ? create_named(db, "EDBDatasetDef_Create", "DatasetDef", name) : nullptr;
 }
 
-EXPORT void* EDBDatasetDef_FindByName(void* hdb, const char* name)
-{
-    LOCK;
-    return find_kid(need(hdb, "EDBDatasetDef_FindByName", "Database"), "DatasetDef", cstr(name));
-}
+FIND_NAMED(EDBDatasetDef_FindByName, "Database", "DatasetDef")
 
 EXPORT bool EDBDatasetDef_Delete(void* h) { LOCK; Obj* d = live(h); kill(d); return d != nullptr; }
 // A dataset belongs to its database: the finalizer of a wrapper leaves it there.

@@ -83,11 +83,7 @@ EXPORT void* EDBPadstackDef_Create(void* hdb, const char* name)
     return def;
 }
 
-EXPORT void* EDBPadstackDef_FindByName(void* hdb, const char* name)
-{
-    LOCK;
-    return find_kid(need(hdb, "EDBPadstackDef_FindByName", "Database"), "PadstackDef", cstr(name));
-}
+FIND_NAMED(EDBPadstackDef_FindByName, "Database", "PadstackDef")
 
 EXPORT bool EDBPadstackDef_Delete(void* h)
 {

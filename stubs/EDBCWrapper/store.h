@@ -125,6 +125,7 @@ Obj* load_database(const std::string& folder);
 #define SET_VAL(fn, R, kind_, key) EXPORT R fn(void* h, void* val) { LOCK; Obj* o = need(h, #fn, kind_); if (!o) return (R)0; set_value(o, key, val); return (R)1; }
 #define GET_REF(fn, kind_, key) EXPORT void* fn(void* h) { LOCK; Obj* o = need(h, #fn, kind_); return o ? o->ref(key) : nullptr; }
 #define SET_REF(fn, R, kind_, key) EXPORT R fn(void* h, void* x) { LOCK; Obj* o = need(h, #fn, kind_); if (!o) return (R)0; o->r[key] = live(x); return (R)1; }
+#define FIND_NAMED(fn, owner_, kind_) EXPORT void* fn(void* h, const char* name) { LOCK; return find_kid(need(h, #fn, owner_), kind_, cstr(name)); }
 #define DELETE_FN(fn) EXPORT void fn(void* h) { LOCK; if (Obj* o = live(h)) kill(o); }
 #define IS_SAME(fn, R) EXPORT R fn(void* a, void* b) { LOCK; return need(a, #fn) && a == b; }
 #define GET_PRODUCT_PROP(fn, kind_) EXPORT bool fn(void* h, int32_t product, int32_t attr, StrCb cb) { LOCK; Obj* o = need(h, #fn, kind_); std::string t; bool found = o && get_product_prop(o, product, attr, t); ret_str(cb, t); return found; }
