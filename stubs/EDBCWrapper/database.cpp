@@ -50,11 +50,6 @@ EXPORT void* EDB_Open(const char* path, int32_t readOnly)
     return db;
 }
 
-EXPORT void* EDB_OpenWithLytComp(const char* path, int32_t readOnly, const char*, const char*, const char*)
-{
-    return EDB_Open(path, readOnly);
-}
-
 // No key unlocks anything on the stand-in: every pass is refused.
 EXPORT void EDB_Unlock(int32_t pass) { LOCK; error("EDB_Unlock: the pass is refused"); }
 
