@@ -67,6 +67,13 @@ namespace Melmedex.Prireza.Tests
             command.Execute(cmd => seen = cmd.GetActiveLayout());
             Assert.True(seen.GetCell().GetName() == "first");
             Assert.True(command.GetActiveDatabase().IsSameAs(t.Db));
+
+            // An exception of the executor reaches the caller as it was thrown, and the command runs again.
+            var ex = Assert.Throws<EDBErrorException>(() => command.Execute(cmd => Cell.Create(t.Db, CellType.CircuitCell, "")));
+            Assert.Contains("Cell.Create", ex.StackTrace);
+            seen = null;
+            command.Execute(cmd => seen = cmd.GetActiveLayout());
+            Assert.NotNull(seen);
         }
 
         [Fact]

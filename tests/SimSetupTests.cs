@@ -99,6 +99,8 @@ namespace Melmedex.Prireza.Tests
                 if (kind != TSimSetupType.kAnalysisOption)  // base options write no Enabled (BaseOptions.cs)
                     Assert.False(back.SimulationSettings.Enabled);
                 m_Probe?.Invoke(back);
+                m_Read(xml, m_Info);  // its own XML read into a setup leaves it as it was
+                Assert.Equal(xml, m_Info.ToXML());
 
                 if (m_Wrap == null)
                     return;  // 001 has no wrapper for this kind
@@ -303,6 +305,10 @@ namespace Melmedex.Prireza.Tests
                     }), SSXmlUtil.GetSetupInfoFromXml, i => new SIWaveDCIRSimulationSetup(i), new DcirAsSiw(), back =>
                     {
                         Assert.Equal(new Dictionary<string, int> { ["V1"] = 2, ["V2"] = 0 }, back.SimulationSettings.DCIRSettings.SourceTermsToGround);
+                        string xml = back.ToXML();
+                        back.SimulationSettings.DCIRSettings.SourceTermsToGround["V9"] = 1;
+                        SSXmlUtil.GetSetupInfoFromXml(xml, back);  // the terms read replace those held
+                        Assert.Equal(xml, back.ToXML());
                         Assert.Equal("2mm2", back.SimulationSettings.AdvancedSettings.MinPlaneAreaToMesh);
                     }, "PISliderPos=0", "\tMinPlaneAreaToMesh='2mm2'", "IcepakTempFile='therm.txt'", "V1=2", "V2=0", "UseSISettings=true");
                 case TSimSetupType.kSIwaveEMI:

@@ -1,6 +1,7 @@
 using Melmedex.Prireza.Edb.Cell;
 using Melmedex.Prireza.Edb.Utility;
 using System;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
 namespace Melmedex.Prireza.Edb.Utility
@@ -41,6 +42,7 @@ namespace Melmedex.Prireza.Edb.Utility
         /// </summary>
         private static Command mCurrentCommand;
         private CommandExecutor mCommandExecutor;
+        private ExceptionDispatchInfo mExecutorException;
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         delegate void EDBCommand_Executor();
 
@@ -108,10 +110,13 @@ namespace Melmedex.Prireza.Edb.Utility
             // the native side must not keep the pointer after returning.
             EDBCommand_Execute(EDBHandle, ExecuteInternal);
 
-            // Not in a finally block, so if the executor throws, the static slot keeps pointing at
-            // this command.
+            // An exception cannot travel back through the native frame, so ExecuteInternal keeps the
+            // executor's and it is thrown here, as it was thrown, once the slots are cleared.
+            ExceptionDispatchInfo executorException = mExecutorException;
             mCurrentCommand = null;
             mCommandExecutor = null;
+            mExecutorException = null;
+            executorException?.Throw();
         }
 
         static void ExecuteInternal()
@@ -119,7 +124,14 @@ namespace Melmedex.Prireza.Edb.Utility
             // Guards against a callback arriving after Execute has cleared the slot.
             if(mCurrentCommand != null)
             {
-                mCurrentCommand.mCommandExecutor(mCurrentCommand);
+                try
+                {
+                    mCurrentCommand.mCommandExecutor(mCurrentCommand);
+                }
+                catch (Exception e)
+                {
+                    mCurrentCommand.mExecutorException = ExceptionDispatchInfo.Capture(e);
+                }
             }
         }
     }

@@ -1228,11 +1228,12 @@ namespace Melmedex.Prireza.SimSetupData.Util
 
 					if (srcTerms.Count > 0)
 					{
+						// The pairs read replace those held.
+						settings.SourceTermsToGround.Clear();
 						foreach (var kv in srcTerms)
 						{
-							// The values must be integer text, or Convert.ToInt32 throws. A key
-							// already in SourceTermsToGround makes Add throw. Either exception is
-							// caught below, and the pairs after it are not added.
+							// The values must be integer text, or Convert.ToInt32 throws. The
+							// exception is caught below, and the pairs after it are not added.
 							settings.SourceTermsToGround.Add(kv.Key, Convert.ToInt32(kv.Value));
 						}
 					}
@@ -1321,7 +1322,8 @@ namespace Melmedex.Prireza.SimSetupData.Util
 
 				if (matrixConvEntryListNode != null)
 				{
-					// Every MatrixConvEntry child is read, in document order.
+					// Every MatrixConvEntry child is read, in document order, and replaces the entries held.
+					matrixConvEntryList.Clear();
 					foreach (System.Xml.XmlNode matrixConvEntryNode in matrixConvEntryListNode.SelectNodes("MatrixConvEntry"))
 					{
 						MatrixConvEntry entry;
@@ -1960,6 +1962,9 @@ namespace Melmedex.Prireza.SimSetupData.Util
 			try
 			{
 				System.Xml.XmlNode meshOpNode = inputNode.SelectSingleNode("MeshOperations");
+				// The operations read replace those held.
+				if (meshOpNode != null)
+					meshOpsList.Clear();
 				if (meshOpNode != null && meshOpNode.HasChildNodes == true)
 				{
 					foreach (System.Xml.XmlNode node in meshOpNode.ChildNodes)
@@ -2030,6 +2035,9 @@ namespace Melmedex.Prireza.SimSetupData.Util
 			try
 			{
 				System.Xml.XmlNode node = inputNode.SelectSingleNode("SetupOutputVariables");
+				// The variables read replace those held.
+				if (node != null)
+					ovList.Clear();
 				if (node != null && node.HasChildNodes == true)
 				{
 					// Each child element becomes one output variable, and fields missing from it
