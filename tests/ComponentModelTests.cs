@@ -136,6 +136,66 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(("1mm", "w"), (x.ToString(), y.ToString()));
         }
 
+        // $dh is a database variable, rval a variable of the cell.
+        static TestDb DbWithVariables()
+        {
+            var t = new TestDb();
+            t.Db.GetVariableServer().AddVariable("$dh", new Value("0.25mm"), true);
+            t.Cell.GetVariableServer().AddVariable("rval", new Value("4.7kOhm"));
+            ComponentDef.Create(t.Db, "PART", Cell.Create(t.Db, CellType.FootprintCell, "fp"));
+            return t;
+        }
+
+        [Fact]
+        public void ComponentPropertyReadsAndFollowsTheVariables()
+        {
+            using var t = DbWithVariables();
+            var ic = new ICComponentProperty();
+            var die = new DieProperty();
+            die.SetHeight("$dh");
+            var ball = new SolderBallProperty();
+            ball.SetShape(SolderballShape.Cylinder);
+            ball.SetDiameter("$dh", "$dh/2");
+            var port = new PortProperty();
+            port.SetReferenceHeight("$dh");
+            var model = new PinPairModel();
+            model.SetPinPairRlc(new PinPair("1", "2"), new Rlc("$dh*1e6", true, 0, false, 0, false, false));
+            Assert.True(ic.SetDieProperty(die) && ic.SetSolderBallProperty(ball) && ic.SetPortProperty(port));
+            Assert.True(ic.SetPackageMountingOffset("$dh") && ic.SetModel(model));
+            var u1 = Component.Create(t.Layout, "U1", "PART");
+            Assert.True(u1.SetComponentProperty(ic));
+
+            var got = Assert.IsType<ICComponentProperty>(u1.GetComponentProperty());
+            var gotDie = got.GetDieProperty();
+            Assert.Equal(2.5e-4, gotDie.GetHeightValue().ToDouble(), 12);
+            Assert.True(got.GetSolderBallProperty().GetDiameter(out double d1, out double d2));
+            Assert.Equal((2.5e-4, 1.25e-4), (Math.Round(d1, 12), Math.Round(d2, 12)));
+            Assert.True(got.GetSolderBallProperty().UsesSolderball());
+            Assert.Equal(2.5e-4, got.GetPortProperty().GetReferenceHeight(), 12);
+            Assert.Equal(2.5e-4, got.GetPackageMountingOffset().ToDouble(), 12);
+            Assert.Equal(250, ((PinPairModel)got.GetModel()).GetPinPairRlc(new PinPair("1", "2")).R.ToDouble(), 9);
+            Assert.True(t.Db.GetVariableServer().SetVariableValue("$dh", new Value("0.5mm")));
+            Assert.Equal(5e-4, gotDie.GetHeight(), 12);
+        }
+
+        [Fact]
+        public void ComponentValueAndFreeDieReadTheVariables()
+        {
+            using var t = DbWithVariables();
+            var rlc = new RLCComponentProperty();
+            var model = new PinPairModel();
+            model.SetPinPairRlc(new PinPair("1", "2"), new Rlc("rval", true, 0, false, 0, false, false));
+            Assert.True(rlc.SetModel(model));
+            var r1 = Component.Create(t.Layout, "R1", "PART");
+            Assert.True(r1.SetComponentProperty(rlc));
+            var got = (PinPairModel)r1.GetComponentProperty().GetModel();
+            Assert.Equal(4700, got.GetPinPairRlc(new PinPair("1", "2")).R.ToDouble(), 9);
+
+            var die = new DieProperty();
+            Assert.True(die.SetHeight(new Value("$dh", t.Db.GetVariableServer())));
+            Assert.Equal(2.5e-4, die.GetHeight(), 12);
+        }
+
         // A plain number takes the double entry points, anything else the Value ones.
         [Theory]
         [InlineData("0.0001")]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Melmedex.Prireza.Edb;
 using Melmedex.Prireza.Edb.Cell;
+using Melmedex.Prireza.Edb.Cell.Hierarchy;
 using Melmedex.Prireza.Edb.Utility;
 using Melmedex.Prireza.SimSetupData.Data;
 using Melmedex.Prireza.SimSetupData.Data.SIwave;
@@ -82,6 +83,26 @@ namespace Melmedex.Prireza.Tests
             Assert.Null(t.Db.CopyCells(new List<Cell>()));
             Assert.Null(t.Db.CopyCells(null));
             Assert.Equal(2, t.Db.TopCircuitCells.Count());
+        }
+
+        [Fact]
+        public void CopyCellsBringsPlacedCellsAlongAsOneSet()
+        {
+            using var a = new TestDb("top");
+            using var b = new TestDb("other");
+            Cell mid = Cell.Create(a.Db, CellType.CircuitCell, "mid");
+            CellInstance.Create(a.Layout, "U1", mid.GetLayout());
+            CellInstance.Create(mid.GetLayout(), "U2", Cell.Create(a.Db, CellType.CircuitCell, "sub").GetLayout());
+            var copies = b.Db.CopyCells(new List<Cell> { a.Cell });
+            Assert.Equal(new[] { "top", "mid", "sub" }, copies.Select(c => c.GetName()));
+            Assert.Equal(new[] { "other", "top" }, b.Db.TopCircuitCells.Select(c => c.GetName()));
+            Assert.True(b.Db.Save());
+            a.Db.Close();
+            Assert.Equal("mid", CellInstance.FindByName(copies[0].GetLayout(), "U1").GetReferenceLayout().GetCell().GetName());
+            Database reopened = Database.Open(b.Folder, true);
+            Layout midLayout = Cell.FindByName(reopened, CellType.CircuitCell, "mid").GetLayout();
+            Assert.Equal("sub", CellInstance.FindByName(midLayout, "U2").GetReferenceLayout().GetCell().GetName());
+            reopened.Close();
         }
 
         [Fact]
@@ -203,6 +224,7 @@ namespace Melmedex.Prireza.Tests
             Assert.True(v.IsParametric());
             Assert.False(new Value("3um").IsParametric());
             Assert.Equal(new Tuple<double, double>(1, 2), new Value(new Tuple<double, double>(1, 2)).ToComplex());
+            Assert.Equal(new Tuple<double, double>(1.5, -2), new Value(new Tuple<double, double>(1.5, -2)).ToComplex());
             Assert.True(new Value("1mm").IsEqual(0.001));
             Assert.Equal(new[] { 1.5, 2.0 }, Value.ToDoubleArray(Value.FromDoubleArray(new[] { 1.5, 2.0 })));
             Assert.Throws<EDBErrorException>(() => new Value("nosuchvar*2").ToDouble());

@@ -2,6 +2,7 @@
 // (Utility/Locale.cs), commands (Utility/Command.cs) and the definition iterators.
 #include "store.h"
 
+#include <algorithm>
 #include <clocale>
 #include <filesystem>
 
@@ -154,15 +155,21 @@ EXPORT int32_t EDB_GetVersionByRelease(const char* release, StrCb cb)
     return true;
 }
 
+// The cells are copied as one set: the cells that their cell instances place come along (transitively) and
+// the copies' instances place the copies.
 EXPORT bool EDB_CopyCells(void* h, void** cells, int32_t count, LongVecCb cb)
 {
     LOCK;
     Obj* db = need(h, "EDB_CopyCells", "Database");
-    std::vector<Obj*> copies;
-    for (Obj* c : handles(cells, count)) {
-        if (!db || c->kind != "Cell") continue;
-        Obj* copy = clone(c, db);
-        std::string base = c->name(), name = base;
+    std::vector<Obj*> set;
+    auto add = [&](Obj* c) { if (c->kind == "Cell" && std::find(set.begin(), set.end(), c) == set.end()) set.push_back(c); };
+    for (Obj* c : handles(cells, count)) add(c);
+    for (size_t i = 0; i < set.size(); ++i)
+        for (Obj* ci : kids(layout_of_cell(set[i]), "CellInstance"))
+            if (Obj* placed = ci->ref("ReferenceLayout")) add(placed->owner);
+    std::vector<Obj*> copies = db ? clone_all(std::vector<const Obj*>(set.begin(), set.end()), db) : std::vector<Obj*>();
+    for (Obj* copy : copies) {
+        std::string base = copy->name(), name = base;
         for (int k = 1; !kids(db, "Cell").empty(); ++k) {
             bool taken = false;
             for (Obj* other : kids(db, "Cell"))
@@ -171,7 +178,6 @@ EXPORT bool EDB_CopyCells(void* h, void** cells, int32_t count, LongVecCb cb)
             name = base + "_" + std::to_string(k);
         }
         copy->s["Name"] = name;
-        copies.push_back(copy);
     }
     ret_objs(cb, copies);
     return db != nullptr;

@@ -5,7 +5,8 @@
 // NPortComponentModel.cs, DynamicLinkComponentModel.cs, ComponentDef.cs) with their SimulationSettings.
 //
 // Properties, models and settings are free objects (no owner) until they are set on something: a setter
-// stores a copy as a child of the holder and a getter hands out a copy. Component models are the exception:
+// stores a copy as a child of the holder and a getter hands out a copy, which keeps the variable server the
+// holder's values evaluate in (free_copy). Component models are the exception:
 // ComponentDef.AddComponentModel moves the free model itself under the definition (so that the caller's
 // handle stays the definition's model) and RemoveComponentModel makes it free again.
 #include "store.h"
@@ -35,7 +36,7 @@ void put_copy(Obj* holder, Obj* src, int32_t type = -1)
 Obj* copy_or_new(Obj* holder, const std::string& kind)
 {
     Obj* c = first_kid(holder, kind);
-    return c ? clone(c, nullptr) : make(kind, nullptr);
+    return c ? free_copy(c) : make(kind, nullptr);
 }
 
 // The object when it is live and of that kind and, when type >= 0, of that type; else an Error.
@@ -132,7 +133,7 @@ EXPORT void* EDBComponentProperty_Clone(void* h)
 {
     LOCK;
     Obj* p = need_prop(h, "EDBComponentProperty_Clone");
-    return p ? clone(p, nullptr) : nullptr;
+    return p ? free_copy(p) : nullptr;
 }
 
 EXPORT bool EDBComponentProperty_Equal(void* a, void* b)
@@ -231,7 +232,7 @@ EXPORT void* EDBComponent_GetComponentProperty(void* h)
     Obj* comp = need(h, "EDBComponent_GetComponentProperty", "Component");
     if (!comp) return nullptr;
     Obj* p = first_kid(comp, "ComponentProperty");
-    return p ? clone(p, nullptr) : default_prop(comp);
+    return p ? free_copy(p) : default_prop(comp);
 }
 
 EXPORT void* EDBComponent_GetRLCComponentProperty(void* h)
@@ -263,7 +264,7 @@ EXPORT double EDBDieProperty_GetHeight(void* h) { LOCK; Obj* o = need(h, "EDBDie
 EXPORT bool EDBDieProperty_SetHeight(void* h, double x) { LOCK; Obj* o = need(h, "EDBDieProperty_SetHeight", "DieProperty"); if (o) set_num_text(o, "Height", x); return o != nullptr; }
 GET_VAL(EDBDieProperty_GetHeightValue, "DieProperty", "Height")
 SET_VAL(EDBDieProperty_SetHeightValue, bool, "DieProperty", "Height")
-EXPORT void* EDBDieProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBDieProperty_Clone", "DieProperty"); return o ? clone(o, nullptr) : nullptr; }
+EXPORT void* EDBDieProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBDieProperty_Clone", "DieProperty"); return o ? free_copy(o) : nullptr; }
 
 // ---------------------------------------------------------------- solder-ball property
 
@@ -354,7 +355,7 @@ EXPORT void EDBSolderBallProperty_RemoveParameterization(void* h)
         if (o->s.count(key)) set_num_text(o, key, value_num(o, key));
 }
 
-EXPORT void* EDBSolderBallProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBSolderBallProperty_Clone", "SolderBallProperty"); return o ? clone(o, nullptr) : nullptr; }
+EXPORT void* EDBSolderBallProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBSolderBallProperty_Clone", "SolderBallProperty"); return o ? free_copy(o) : nullptr; }
 
 EXPORT bool EDBSolderBallProperty_Equal(void* a, void* b)
 {
@@ -412,7 +413,7 @@ EXPORT bool EDBPortProperty_SetReferenceSizeValue(void* h, void* x, void* y)
 
 EXPORT double EDBPortProperty_GetReferenceSizeY(void* h) { LOCK; Obj* o = need(h, "EDBPortProperty_GetReferenceSizeY", "PortProperty"); return o ? value_num(o, "ReferenceSizeY") : 0; }
 EXPORT bool EDBPortProperty_SetReferenceSizeY(void* h, double y) { LOCK; Obj* o = need(h, "EDBPortProperty_SetReferenceSizeY", "PortProperty"); if (o) set_num_text(o, "ReferenceSizeY", y); return o != nullptr; }
-EXPORT void* EDBPortProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBPortProperty_Clone", "PortProperty"); return o ? clone(o, nullptr) : nullptr; }
+EXPORT void* EDBPortProperty_Clone(void* h) { LOCK; Obj* o = need(h, "EDBPortProperty_Clone", "PortProperty"); return o ? free_copy(o) : nullptr; }
 
 // ---------------------------------------------------------------- circuit models
 
@@ -423,8 +424,8 @@ EXPORT void* EDBSParameterModel_New() { LOCK; return make("Model", nullptr, SPar
 EXPORT void* EDBSPICEModel_New() { LOCK; return make("Model", nullptr, SPICEModel); }
 
 EXPORT int32_t EDBModel_GetType(void* h) { LOCK; Obj* m = need(h, "EDBModel_GetType", "Model"); return m ? m->type : InvalidModel; }
-EXPORT void* EDBModel_Clone(void* h) { LOCK; Obj* m = need(h, "EDBModel_Clone", "Model"); return m ? clone(m, nullptr) : nullptr; }
-EXPORT void* EDBRLCPinPairModel_Clone(void* h) { LOCK; Obj* m = need_model(h, "EDBRLCPinPairModel_Clone", PinPairModel); return m ? clone(m, nullptr) : nullptr; }
+EXPORT void* EDBModel_Clone(void* h) { LOCK; Obj* m = need(h, "EDBModel_Clone", "Model"); return m ? free_copy(m) : nullptr; }
+EXPORT void* EDBRLCPinPairModel_Clone(void* h) { LOCK; Obj* m = need_model(h, "EDBRLCPinPairModel_Clone", PinPairModel); return m ? free_copy(m) : nullptr; }
 
 // A text of a model of one type: getters pass it, setters store it.
 static bool model_text(void* h, const char* fn, int32_t type, const char* key, StrCb cb)

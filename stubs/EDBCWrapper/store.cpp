@@ -151,11 +151,12 @@ static Obj* clone_into(const Obj* src, Obj* owner, std::map<const Obj*, Obj*>& m
     return o;
 }
 
-Obj* clone(const Obj* src, Obj* owner)
+std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner)
 {
     std::map<const Obj*, Obj*> map;
-    Obj* o = clone_into(src, owner, map);
-    // References and id lists inside the copied tree point at the copies.
+    std::vector<Obj*> out;
+    for (const Obj* src : srcs) out.push_back(clone_into(src, owner, map));
+    // References and id lists inside the copied trees point at the copies.
     std::map<int64_t, Obj*> byId;
     for (auto& [from, to] : map) byId[from->id] = to;
     for (auto& [from, to] : map) {
@@ -163,8 +164,10 @@ Obj* clone(const Obj* src, Obj* owner)
             if (map.count(target)) target = map[target];
         remap_ids(to, byId);
     }
-    return o;
+    return out;
 }
+
+Obj* clone(const Obj* src, Obj* owner) { return clone_all({src}, owner)[0]; }
 
 std::vector<Obj*> kids(const Obj* owner, const std::string& kind, int32_t type)
 {
@@ -297,6 +300,21 @@ Obj* variable_server(Obj* o)
         if (p->kind == "Cell" || p->kind == "Database" || !kids(p, "VariableServer").empty()) return own_server(p);
     }
     return nullptr;
+}
+
+Obj* evaluation_server(Obj* o)
+{
+    if (Obj* s = variable_server(o)) return s;
+    for (; o; o = o->owner)
+        if (Obj* s = o->ref("Server")) return s;
+    return nullptr;
+}
+
+Obj* free_copy(Obj* src)
+{
+    Obj* copy = clone(src, nullptr);
+    copy->r["Server"] = evaluation_server(src);
+    return copy;
 }
 
 // The variable of that name in server, else in the servers above it (a cell's database).
@@ -507,25 +525,31 @@ bool evaluate_complex(const std::string& text, Obj* server, double& re, double& 
     re = im = 0;
     if (t.empty() || (t.back() != 'j' && t.back() != 'i')) return evaluate(t, server, re);
     t.pop_back();
-    // The imaginary part starts at the last sign that is neither leading nor an exponent's.
+    // The imaginary part starts at the last sign that is neither leading, nor an exponent's, nor the
+    // imaginary part's own sign right after another ("1.5+-2j").
     size_t split = std::string::npos;
     for (size_t k = 1; k < t.size(); ++k)
-        if ((t[k] == '+' || t[k] == '-') && t[k - 1] != 'e' && t[k - 1] != 'E') split = k;
+        if ((t[k] == '+' || t[k] == '-') && !strchr("eE+-", t[k - 1])) split = k;
     if (split == std::string::npos) return evaluate(t.empty() ? "1" : t, server, im);
     std::string imag = t.substr(split);
     if (imag == "+" || imag == "-") imag += "1";
     return evaluate(t.substr(0, split), server, re) && evaluate(imag, server, im);
 }
 
-void set_value(Obj* o, const std::string& key, void* hValue) { o->s[key] = value_text(hValue); }
+void set_value(Obj* o, const std::string& key, void* hValue)
+{
+    o->s[key] = value_text(hValue);
+    if (Obj* s = value_server(hValue))
+        if (!variable_server(o)) o->r["Server"] = s;
+}
 
 Obj* get_value(Obj* o, const std::string& key, const std::string& dflt)
 {
     auto it = o->s.find(key);
-    return new_value(it == o->s.end() ? dflt : it->second, variable_server(o));
+    return new_value(it == o->s.end() ? dflt : it->second, evaluation_server(o));
 }
 
-double value_num(Obj* o, const std::string& key) { return eval_or_zero(o->str(key), variable_server(o)); }
+double value_num(Obj* o, const std::string& key) { return eval_or_zero(o->str(key), evaluation_server(o)); }
 
 // ---------------------------------------------------------------- product properties
 

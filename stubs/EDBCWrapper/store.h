@@ -54,6 +54,8 @@ Obj* need(void* h, const char* fn);                  // live(h), else an Error m
 Obj* need(void* h, const char* fn, const std::string& kind); // also checks the kind
 void kill(Obj* o);                                   // unlinks from the owner and marks dead (with children)
 Obj* clone(const Obj* src, Obj* owner);              // copies properties and children
+// Copies several trees as one set: references between them point at the copies.
+std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner);
 std::vector<Obj*> kids(const Obj* owner, const std::string& kind, int32_t type = -1);
 Obj* find_kid(const Obj* owner, const std::string& kind, const std::string& name);
 // Creates a named child after checking a live owner, a non-empty name and a name free among the siblings of
@@ -77,6 +79,10 @@ std::vector<Obj*> handles(void** hs, int32_t count);               // the live o
 
 // Values and variables
 Obj* variable_server(Obj* o);                       // the server of o's cell, else of its database
+// The server o's values evaluate in: variable_server(o), else the one kept (r["Server"]) on o or the nearest
+// of its owners, as a free object keeps it.
+Obj* evaluation_server(Obj* o);
+Obj* free_copy(Obj* src);                           // a free clone that keeps the server src evaluates in
 Obj* new_value(const std::string& text, Obj* server = nullptr);
 std::string value_text(void* hValue);               // text of a Value handle ("" for null)
 Obj* value_server(void* hValue);
@@ -86,7 +92,8 @@ bool is_parametric(const std::string& text, Obj* server);
 bool evaluate_complex(const std::string& text, Obj* server, double& re, double& im);
 std::string fmt(double x);                          // shortest text that reads back as x
 
-// Stores what a Value handle holds (its text) under key; the getter hands out a new Value.
+// Stores what a Value handle holds (its text) under key, and on an object in no cell or database the Value's
+// server; the getter hands out a new Value.
 void set_value(Obj* o, const std::string& key, void* hValue);
 Obj* get_value(Obj* o, const std::string& key, const std::string& dflt = "0");
 double value_num(Obj* o, const std::string& key);   // the stored Value evaluated in o's context
