@@ -49,6 +49,7 @@ namespace Melmedex.Prireza.Tests
             var circle = new PolygonData(0, 0, 2);
             Assert.True(circle.IsCircle() && circle.HasArcs() && !circle.IsBox());
             Assert.Equal(4 * Math.PI, circle.Area(), 12);
+            Assert.True(circle.PointInPolygon(new PointData(0, 0))); // on the chords under the arcs
             Assert.True(circle.GetPoint(1).IsArc());
             Near(new[] { -2.0, -2, 2, 2 }, BBox(circle));
             var arcs = circle.GetArcData();
@@ -69,6 +70,12 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(Math.PI / 2, half.Area(), 12);
             Assert.True(half.PointInPolygon(new PointData(0, 0.99)));
             Assert.False(half.PointInPolygon(new PointData(0.9, 0.9)));
+
+            // A closed ring from segments does not repeat its first point at the end.
+            var corners = new[] { new PointData(0, 0), new PointData(3, 0), new PointData(3, 1), new PointData(0, 1) };
+            var closedBox = PolygonData.CreateFromArcs(corners.Select((c, i) => new ArcData(c, corners[(i + 1) % 4])).ToList(), true);
+            Assert.True(closedBox.Count == 4 && closedBox.IsBox());
+            Assert.Equal(4, closedBox.GetArcData().Count);
 
             var pts = Box(0, 0, 1, 1);
             Assert.True(pts.SetPoint(2, new PointData(3, 3)));
@@ -183,7 +190,9 @@ namespace Melmedex.Prireza.Tests
         {
             var a = Box(0, 0, 1, 1);
             var b = Box(0.5, 0.5, 1.5, 1.5);
-            // Boost.Geometry's overlay rounds to a fine grid: areas agree to 1e-6.
+            // Clipping keeps the cut edge in its place: a 155 x 300 mm plane cut at x = 4.56789 mm.
+            var cut = Box(0, 0, 0.155, 0.3).Intersect(Box(-0.001, -0.001, 0.00456789, 0.01)).Single();
+            Assert.Equal(4.56789e-5, cut.Area(), 1e-9 * 4.56789e-5);
             Assert.Equal(1.75, a.Unite(b).Single().Area(), 1e-6);
             Assert.Equal(0.75, a.Subtract(b).Single().Area(), 1e-6);
             Assert.Equal(0.25, a.Intersect(b).Single().Area(), 1e-6);
@@ -206,6 +215,9 @@ namespace Melmedex.Prireza.Tests
             Near(new[] { -0.5, -0.5, 2.5, 2.5 }, BBox(round), 6);
             Assert.Equal(8 + Math.PI / 4, round.Area(), 1e-3);
             Assert.Equal(1, square.Expand(-0.5, 1e-4, false, 0).Single().Area(), 1e-6);
+            // An L-shape grown by 0.15 keeps its inner corner exact.
+            var ell = new PolygonData(new List<PointData> { new PointData(0, 0), new PointData(2.7, 0), new PointData(2.7, 0.7), new PointData(0.9, 0.7), new PointData(0.9, 2.7), new PointData(0, 2.7) });
+            Assert.Equal(5.4, ell.Expand(0.15, 1e-4, false, 0).Single().Area(), 1e-9 * 5.4);
         }
 
         [Fact]

@@ -297,6 +297,11 @@ namespace Melmedex.Prireza.Tests
             Assert.False(t.Layout.ConvertPrimitivestoVias(new List<Primitive>()));
             Assert.False(t.Layout.ConvertPrimitivestoVias(null));
             Assert.Equal(4, t.Layout.PadstackInstances.Count());
+
+            // Equal rectangles whose sizes differ by rounding noise share one definition, named from the plain sizes.
+            var equal = new[] { 1.3, 2.7, 0.0 }.Select(x => (Primitive)Rectangle.Create(t.Layout, "TOP", net, RectangleRepresentationType.LowerLeftUpperRight, x * 1e-3, 1.1e-3, (x + 0.6) * 1e-3, 1.5e-3, 0, 0)).ToList();
+            Assert.True(t.Layout.ConvertPrimitivestoVias(equal));
+            Assert.Equal("Rectangle_0.0006x0.0004", t.Layout.PadstackInstances.Skip(4).Select(i => i.GetPadstackDef().GetName()).Distinct().Single());
         }
     }
 }

@@ -115,6 +115,8 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(39 + Math.Sqrt(0.5), p.GetPolygonData().Area(), 6);
             Assert.True(p.SetCornerStyle(PathCornerStyle.SharpCorner));
             Assert.Equal(40, p.GetPolygonData().Area(), 6);
+            // The inner corner stays exact: (5.85, 0.15) for this one.
+            Assert.Equal(2.7, PathPrim.Render(0.3, PathEndCapStyle.Flat, PathEndCapStyle.Flat, PathCornerStyle.SharpCorner, Line(0, 0, 6, 0, 6, 3)).Area(), 1e-9 * 2.7);
             Assert.True(p.SetCenterLine(Line(0, 0, 10, 0)));
             Assert.Equal(20, p.GetPolygonData().Area(), 6);
 
@@ -157,6 +159,10 @@ namespace Melmedex.Prireza.Tests
             Assert.Throws<EDBErrorException>(() => poly.AddVoid(other));
             Assert.Throws<EDBErrorException>(() => second.AddVoid(hole));
             Assert.False(second.HasVoids());
+
+            // The void goes with its polygon.
+            poly.Delete();
+            Assert.Equal(new[] { PrimitiveType.Rectangle, PrimitiveType.Rectangle }, t.Layout.Primitives.Select(x => x.GetPrimitiveType()));
         }
 
         [Fact]

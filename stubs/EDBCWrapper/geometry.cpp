@@ -27,6 +27,7 @@
 #include <set>
 
 #define BOOST_ALLOW_DEPRECATED_HEADERS
+#define BOOST_GEOMETRY_NO_ROBUSTNESS // no rescaling: computed corners and clipped edges stay where they are
 #include <boost/geometry.hpp>
 #include <boost/geometry/geometries/point_xy.hpp>
 #include <boost/geometry/geometries/polygon.hpp>
@@ -290,7 +291,10 @@ static bool ring_inside(const Ring& r, P2 p)
     for (size_t i = 0; i < n; ++i) {
         ArcGeo g;
         P2 a = r.pts[i], b = r.pts[(i + 1) % n];
-        if (arc_geo(a, b, r.h[i], g) && dist(p, g.c) < g.R && cross(b - a, p - a) * r.h[i] > 0) in = !in;
+        if (!arc_geo(a, b, r.h[i], g) || dist(p, g.c) >= g.R) continue;
+        double side = cross(b - a, p - a) * r.h[i];
+        if (side == 0) return (r.h[i] < 0) == (ring_signed_area(r) > 0); // on the chord: inside under an outward arc
+        if (side > 0) in = !in;
     }
     return in;
 }
@@ -626,6 +630,19 @@ static std::vector<Shape> shapes_of(void** hs, int32_t n, const char* fn, bool& 
 
 #define POLY(fn) Obj* p = need(h, #fn, "PolygonData")
 
+// A closed ring has no repeated end point: a last point equal to the first is dropped.
+static void drop_closing_point(Obj* p)
+{
+    auto& xs = p->v["X"];
+    auto& ys = p->v["Y"];
+    size_t n = xs.size();
+    if (!p->num("Closed") || n < 2 || xs[n - 1] != xs[0] || ys[n - 1] != ys[0]) return;
+    xs.pop_back();
+    ys.pop_back();
+    p->s.erase(key("PX", n - 1));
+    p->s.erase(key("PY", n - 1));
+}
+
 EXPORT void* EDBPolygonData_Create(const double* xs, const double* ys, int32_t cnt, int32_t sense, int32_t closed)
 {
     LOCK;
@@ -635,6 +652,7 @@ EXPORT void* EDBPolygonData_Create(const double* xs, const double* ys, int32_t c
     std::vector<P2> e;
     for (int32_t i = 0; xs && ys && i < cnt; ++i) e.push_back({xs[i], ys[i]});
     set_entries(p, e);
+    drop_closing_point(p);
     return p;
 }
 
@@ -653,6 +671,7 @@ EXPORT void* EDBPolygonData_CreateValue(void** xs, void** ys, int32_t size, int3
         if (is_parametric(tx, srv)) p->s[key("PX", i)] = tx;
         if (is_parametric(ty, srv)) p->s[key("PY", i)] = ty;
     }
+    drop_closing_point(p);
     return p;
 }
 
@@ -1085,7 +1104,7 @@ EXPORT int32_t EDBPolygonData_GetIntersectionType(void* h, void* o, double tol)
     double inter = 0;
     for (auto& s : shapes_bool(OpIntersect, {a}, {b})) inter += shape_area(s);
     double aa = shape_area(a), ab = shape_area(b);
-    // Boost's overlay rounds to a fine grid: areas that agree to 1e-6 are the same.
+    // Areas that agree to 1e-6 are the same: the overlay's computed points carry rounding noise.
     double eps = std::max(tol * (ring_perimeter(a.outer) + ring_perimeter(b.outer)), 1e-6 * std::max(aa, ab));
     if (inter <= eps) return 1;
     bool a_in = std::fabs(inter - aa) <= eps, b_in = std::fabs(inter - ab) <= eps;

@@ -111,7 +111,15 @@ EXPORT void* EDBLayoutObj_GetLayout(void* h, int32_t type)
     return o ? ancestor(o->owner, "Layout") : nullptr;
 }
 
-EXPORT void EDBLayoutObj_Delete(void* h, int32_t type) { LOCK; if (Obj* o = live(h)) kill(o); }
+// A primitive's voids (primitives.cpp: r["Owner"]) are deleted with it.
+EXPORT void EDBLayoutObj_Delete(void* h, int32_t type)
+{
+    LOCK;
+    Obj* o = live(h);
+    for (Obj* v : o ? kids(o->owner, "Primitive") : std::vector<Obj*>())
+        if (v->ref("Owner") == o) kill(v);
+    kill(o);
+}
 
 EXPORT bool EDBLayoutObj_GetProductProperty(void* h, int32_t lotype, int32_t product, int32_t attr, int32_t* type, StrCb cb)
 {

@@ -916,9 +916,11 @@ static bool pad_shape_of(Obj* p, PadShape& pad)
 }
 
 // The definition for that pad on that layer: the one of its name (its pad added on the layer when it has
-// none there), else a new one.
-static Obj* def_for(Obj* db, const PadShape& pad, const std::string& layer)
+// none there), else a new one. The sizes go on a 1 nm grid, so that equal pads whose sizes come from
+// subtractions with different rounding noise share a definition named from the plain sizes.
+static Obj* def_for(Obj* db, PadShape pad, const std::string& layer)
 {
+    for (double& x : pad.params) x = std::round(x * 1e9) / 1e9;
     std::string name;
     if (pad.geom == PG_Polygon) {
         for (int n = 1; name.empty() || find_kid(db, "PadstackDef", name); ++n) name = "Polygon_" + std::to_string(n);
