@@ -99,6 +99,17 @@ namespace Melmedex.Prireza.Tests
             Directory.CreateDirectory(empty);
             Assert.Throws<EDBErrorException>(() => Database.Open(empty, false));
             Directory.Delete(empty);
+            Assert.Throws<EDBErrorException>(() => t.Db.SaveAs(""));
+            Assert.Equal(t.Folder, t.Db.GetDirectory());
+        }
+
+        [Fact]
+        public void ARefusalReportedOnlyByItsResultLeavesNoMessage()
+        {
+            using var t = new TestDb();
+            Assert.True(t.Db.Close());
+            Assert.False(t.Db.Scale(2));                                            // Scale collects no messages
+            using var next = new TestDb();                                          // so Database.Create runs clean
         }
 
         [Fact]

@@ -218,6 +218,20 @@ namespace Melmedex.Prireza.Tests
         }
 
         [Fact]
+        public void ExtendedNetRefusalsLeaveNoMessage()
+        {
+            using var t = new TestDb();
+            using var other = new TestDb();
+            ExtendedNet ext = ExtendedNet.Create(t.Layout, "ext");
+            Assert.False(ext.AddNet(Net.Create(other.Layout, "f1")));               // a net of another layout
+            Assert.Equal("ext", ext.GetName());                                     // the next call runs clean
+            Net gone = Net.Create(t.Layout, "gone");
+            gone.Delete();
+            Assert.False(ext.RemoveNet(gone));
+            Assert.Empty(ext.Nets);
+        }
+
+        [Fact]
         public void DifferentialPairNetsAreItsPositiveAndNegativeNet()
         {
             using var t = new TestDb();

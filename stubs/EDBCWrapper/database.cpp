@@ -83,8 +83,10 @@ EXPORT int32_t EDB_SaveAs(void* h, const char* path, const char* version)
 {
     LOCK;
     Obj* db = need(h, "EDB_SaveAs", "Database");
-    if (!db || !save_database(db, cstr(path))) return false;
-    db->s["Folder"] = cstr(path);
+    std::string folder = cstr(path);
+    if (db && folder.empty()) { error("EDB_SaveAs: the path is empty"); return false; }
+    if (!db || !save_database(db, folder)) return false;
+    db->s["Folder"] = folder;
     return true;
 }
 
@@ -240,16 +242,18 @@ EXPORT void EDBCommand_Execute(void* h, void (*exec)())
 {
     {
         LOCK;
+        QUIET;
         if (!need(h, "EDBCommand_Execute", "Command")) return;
     }
     if (exec) exec();
 }
 
-EXPORT void* EDBCommand_GetActiveDatabase(void* h) { LOCK; return need(h, "EDBCommand_GetActiveDatabase", "Command") ? live(active_database()) : nullptr; }
+EXPORT void* EDBCommand_GetActiveDatabase(void* h) { LOCK; QUIET; return need(h, "EDBCommand_GetActiveDatabase", "Command") ? live(active_database()) : nullptr; }
 
 EXPORT void* EDBCommand_GetActiveLayout(void* h)
 {
     LOCK;
+    QUIET;
     Obj* db = live(active_database());
     if (!need(h, "EDBCommand_GetActiveLayout", "Command") || !db) return nullptr;
     for (Obj* c : kids(db, "Cell", 0)) return layout_of_cell(c);

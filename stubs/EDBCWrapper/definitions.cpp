@@ -129,6 +129,7 @@ EXPORT bool EDBPackageDef_SetHeatSink(void* h, void* thickness, void* spacing, v
 EXPORT bool EDBPackageDef_GetHeatSink(void* h, void** thickness, void** spacing, void** baseHeight, void** height, int32_t* orientation)
 {
     LOCK;
+    QUIET;
     Obj* def = need_pkg(h, "EDBPackageDef_GetHeatSink");
     if (!def || !def->num("HeatSink")) return false;
     void** outs[4] = {thickness, spacing, baseHeight, height};

@@ -1690,6 +1690,7 @@ EXPORT bool EDBRTree_ConnectedGeometry(void* h, void* poly, int32_t id, int32_t 
 EXPORT void EDBRTree_GetConnectedGeometrySets(void* h, LongVecCb idsCb, LongVecCb sizesCb)
 {
     LOCK;
+    QUIET;
     TREE(EDBRTree_GetConnectedGeometrySets);
     std::vector<int64_t> ids, sizes;
     std::vector<Obj*> all = t ? kids(t, "RTreeEntry") : std::vector<Obj*>{};

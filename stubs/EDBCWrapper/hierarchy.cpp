@@ -165,6 +165,7 @@ EXPORT bool EDBComponentDef_SetFootprintCell(void* h, void* hCell)
 EXPORT void* EDBComponentDef_BeginComponentDefPins(void* h)
 {
     LOCK;
+    QUIET;
     Obj* def = need_def(h, "EDBComponentDef_BeginComponentDefPins");
     return def ? iterator_over(def_pins(def)) : nullptr;
 }

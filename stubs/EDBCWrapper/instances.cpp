@@ -376,6 +376,7 @@ EXPORT bool EDBMcadModel_SetOrigin(void* h, double x, double y, double z)
 EXPORT bool EDBMcadModel_GetOrigin(void* h, double* x, double* y, double* z)
 {
     LOCK;
+    QUIET;
     Obj* m = need_mcad(h, "EDBMcadModel_GetOrigin");
     if (!m) return false;
     *x = m->num("OriginX");
@@ -428,24 +429,24 @@ EXPORT void* EDBMcadModel_GetICellInst(void* h) { LOCK; Obj* m = need_mcad(h, "E
 EXPORT bool EDBMcadModel_GetModelName(void* h, StrCb cb)
 {
     LOCK;
+    QUIET;
     Obj* m = need_mcad(h, "EDBMcadModel_GetModelName");
     if (m) ret_str(cb, fs::path(m->str("File")).stem().string());
     return m != nullptr;
 }
 
-GET_STR(EDBMcadModel_GetDesignName, bool, "McadModel", "Design")
+EXPORT bool EDBMcadModel_GetDesignName(void* h, StrCb cb) { LOCK; QUIET; Obj* m = need_mcad(h, "EDBMcadModel_GetDesignName"); if (m) ret_str(cb, m->str("Design")); return m != nullptr; }
 
 static std::vector<Obj*> parts_of(Obj* m) { return kids(m, "McadPart"); }
 EXPORT int32_t EDBMcadModel_GetPartCount(void* h) { LOCK; return (int32_t)parts_of(need_mcad(h, "EDBMcadModel_GetPartCount")).size(); }
 
-// The part of that index; a bad index records an Error unless quiet (for the getters whose C# callers check
-// no errors).
-static Obj* part(void* h, int32_t id, const char* fn, bool quiet = false)
+// The part of that index; a bad index records an Error.
+static Obj* part(void* h, int32_t id, const char* fn)
 {
     Obj* m = need_mcad(h, fn);
     std::vector<Obj*> ps = parts_of(m);
     if (m && (id < 0 || id >= (int32_t)ps.size())) {
-        if (!quiet) error(std::string(fn) + ": the model has no part " + std::to_string(id));
+        error(std::string(fn) + ": the model has no part " + std::to_string(id));
         return nullptr;
     }
     return m ? ps[id] : nullptr;
@@ -454,7 +455,8 @@ static Obj* part(void* h, int32_t id, const char* fn, bool quiet = false)
 EXPORT int32_t EDBMcadModel_GetPartName(void* h, int32_t id, StrCb cb)
 {
     LOCK;
-    Obj* p = part(h, id, "EDBMcadModel_GetPartName", true);
+    QUIET;
+    Obj* p = part(h, id, "EDBMcadModel_GetPartName");
     if (p) ret_str(cb, p->name());
     return p != nullptr;
 }
@@ -480,7 +482,8 @@ EXPORT bool EDBMcadModel_SetMaterial(void* h, int32_t id, const char* material)
 EXPORT bool EDBMcadModel_GetMaterial(void* h, int32_t id, StrCb cb)
 {
     LOCK;
-    Obj* p = part(h, id, "EDBMcadModel_GetMaterial", true);
+    QUIET;
+    Obj* p = part(h, id, "EDBMcadModel_GetMaterial");
     if (p) ret_str(cb, p->str("Material"));
     return p != nullptr;
 }

@@ -342,12 +342,13 @@ EXPORT void EDBNetClass_Cleanup(void* h) {}
 
 EXPORT void* EDBExtendedNet_Create(void* layout, const char* name) { LOCK; return create_layout_obj(layout, "EDBExtendedNet_Create", "ExtendedNet", name, OT_ExtendedNet); }
 EXPORT void* EDBExtendedNet_FindByName(void* layout, const char* name) { LOCK; return find_layout_obj(layout, "EDBExtendedNet_FindByName", "ExtendedNet", name); }
-EXPORT int32_t EDBExtendedNet_AddNet(void* h, void* net) { LOCK; return add_net(need(h, "EDBExtendedNet_AddNet", "ExtendedNet"), net, "EDBExtendedNet_AddNet"); }
-EXPORT int32_t EDBExtendedNet_RemoveNet(void* h, void* net) { LOCK; return remove_net(need(h, "EDBExtendedNet_RemoveNet", "ExtendedNet"), net, "EDBExtendedNet_RemoveNet"); }
+EXPORT int32_t EDBExtendedNet_AddNet(void* h, void* net) { LOCK; QUIET; return add_net(need(h, "EDBExtendedNet_AddNet", "ExtendedNet"), net, "EDBExtendedNet_AddNet"); }
+EXPORT int32_t EDBExtendedNet_RemoveNet(void* h, void* net) { LOCK; QUIET; return remove_net(need(h, "EDBExtendedNet_RemoveNet", "ExtendedNet"), net, "EDBExtendedNet_RemoveNet"); }
 
 EXPORT int32_t EDBExtendedNet_RemoveAllNets(void* h)
 {
     LOCK;
+    QUIET;
     Obj* ext = need(h, "EDBExtendedNet_RemoveAllNets", "ExtendedNet");
     if (!ext) return 0;
     for (Obj* n : class_nets(ext)) n->r.erase("ExtendedNet");

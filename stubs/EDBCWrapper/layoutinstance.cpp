@@ -1272,9 +1272,9 @@ static void scale_obj(Obj* o, double f)
 EXPORT int32_t EDB_Scale(void* hdb, double factor)
 {
     LOCK;
+    QUIET;
     Obj* db = need(hdb, "EDB_Scale", "Database");
-    if (!db) return 0;
-    if (!(factor > 0) || !std::isfinite(factor)) return 0; // Database.Scale handles no errors: none is recorded
+    if (!db || !(factor > 0) || !std::isfinite(factor)) return 0;
     for (Obj* cell : kids(db, "Cell"))
         if (Obj* layout = layout_of_cell(cell)) scale_obj(layout, factor);
     return 1;

@@ -348,6 +348,7 @@ EXPORT bool EDBSolderBallProperty_UsesSolderball(void* h)
 EXPORT void EDBSolderBallProperty_RemoveParameterization(void* h)
 {
     LOCK;
+    QUIET;
     Obj* o = need(h, "EDBSolderBallProperty_RemoveParameterization", "SolderBallProperty");
     if (!o) return;
     for (const char* key : {"Diameter", "MidDiameter", "Height"})

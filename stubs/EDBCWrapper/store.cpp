@@ -27,7 +27,11 @@ static std::vector<std::pair<int, std::string>>& messages()
     return q;
 }
 
-void message(int severity, const std::string& text) { messages().push_back({severity, text}); }
+static int quiet_calls = 0;
+Quiet::Quiet() { ++quiet_calls; }
+Quiet::~Quiet() { --quiet_calls; }
+
+void message(int severity, const std::string& text) { if (!quiet_calls) messages().push_back({severity, text}); }
 
 EXPORT int32_t EDB_GetErrMgrCount() { LOCK; return (int32_t)messages().size(); }
 

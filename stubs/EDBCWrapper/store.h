@@ -46,6 +46,10 @@ std::recursive_mutex& store_mutex();
 // Messages
 void message(int severity, const std::string& text);
 inline void error(const std::string& text) { message(Error, text); }
+// While a Quiet lives, messages are dropped. An entry point whose C# member hands back its result without
+// collecting messages takes QUIET after LOCK, so that its failure leaves nothing queued for the next call.
+struct Quiet { Quiet(); ~Quiet(); };
+#define QUIET Quiet quiet_
 
 // Objects
 Obj* make(const std::string& kind, Obj* owner, int32_t type = 0);
