@@ -15,7 +15,7 @@
 //   PadGeometryType, d["Count"] parameters kept as Value texts s["P0"], s["P1"] ..., s["OffsetX"],
 //   s["OffsetY"], s["Rotation"]; a polygonal pad (Geometry = Polygon) keeps a copy of its polygon as its one
 //   child. No "Pad" child: no geometry. Texts evaluate in the database's variable server, or, for data
-//   in no database, in the server of the last Value given (r["Server"] on the data).
+//   in no database, in the server of the Value given (store.h evaluation_server).
 // Padstack instance: a "PadstackInstance" child of the layout, d["ObjType"] = LayoutObjType.PadstackInstance,
 // s["Name"], r["Def"], r["Net"], s["X"], s["Y"], s["Rotation"] (Value texts; rotation in radians),
 // the layer range s["FromLayer"]/s["ToLayer"] and s["SolderBallLayer"] as layer names of the layout's
@@ -40,31 +40,6 @@ enum PadGeom {
     PG_Round45, PG_Round90, PG_Square45, PG_Square90, PG_Invalid
 };
 enum BackDrillNum { BD_NoDrill = 0, BD_Layer = 1, BD_Depth = 2 };
-
-// ---------------------------------------------------------------- values kept as text
-
-static Obj* top_of(Obj* o)
-{
-    while (o->owner) o = o->owner;
-    return o;
-}
-
-// The server the texts of o evaluate in: its database's or cell's, else the one remembered on free data.
-static Obj* server_of(Obj* o)
-{
-    if (Obj* s = variable_server(o)) return s;
-    return top_of(o)->ref("Server");
-}
-
-static void keep_value(Obj* o, const std::string& key, void* hValue)
-{
-    o->s[key] = value_text(hValue);
-    if (!variable_server(o))
-        if (Obj* s = value_server(hValue)) top_of(o)->r["Server"] = s;
-}
-
-static Obj* value_of(Obj* o, const std::string& key) { return new_value(o->s.count(key) ? o->s[key] : "0", server_of(o)); }
-static double number_of(Obj* o, const std::string& key) { return eval_or_zero(o->str(key), server_of(o)); }
 
 // ---------------------------------------------------------------- padstack definitions
 
@@ -116,9 +91,7 @@ EXPORT void* EDBPadstackDef_GetData(void* h)
     Obj* def = need(h, "EDBPadstackDef_GetData", "PadstackDef");
     if (!def) return nullptr;
     Obj* data = def_data(def);
-    Obj* copy = clone(data, nullptr);
-    copy->r["Server"] = variable_server(data);
-    return copy;
+    return free_copy(data);
 }
 
 EXPORT void EDBPadstackDef_Cleanup(void* h) {}
@@ -132,10 +105,7 @@ EXPORT void* EDBPadstackDefData_Clone(void* h)
 {
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_Clone", "PadstackDefData");
-    if (!data) return nullptr;
-    Obj* copy = clone(data, nullptr);
-    copy->r["Server"] = server_of(data);
-    return copy;
+    return data ? free_copy(data) : nullptr;
 }
 
 // Only free data is deleted: a definition's own data stays with the definition.
@@ -274,11 +244,11 @@ EXPORT bool EDBPadstackDefData_SetPadParametersValue(void* h, const char* layerN
     Obj* owner = pad_owner(need(h, fn, "PadstackDefData"), layerName, layerId, padType, fn);
     if (!owner || !check_geometry(geom, count, fn)) return false;
     if (Obj* pad = new_pad(owner, padType, geom)) {
-        for (int32_t i = 0; i < count; ++i) keep_value(pad, "P" + std::to_string(i), params[i]);
+        for (int32_t i = 0; i < count; ++i) set_value(pad, "P" + std::to_string(i), params[i]);
         pad->d["Count"] = count;
-        keep_value(pad, "OffsetX", offsetX);
-        keep_value(pad, "OffsetY", offsetY);
-        keep_value(pad, "Rotation", rotation);
+        set_value(pad, "OffsetX", offsetX);
+        set_value(pad, "OffsetY", offsetY);
+        set_value(pad, "Rotation", rotation);
     }
     return true;
 }
@@ -291,11 +261,11 @@ EXPORT bool EDBPadstackDefData_GetPadParameters(void* h, const char* layerName, 
     Obj* owner = pad_owner(need(h, fn, "PadstackDefData"), layerName, layerId, padType, fn);
     Obj* pad = find_pad(owner, padType);
     std::vector<double> values;
-    for (int i = 0; pad && i < (int)pad->num("Count"); ++i) values.push_back(number_of(pad, "P" + std::to_string(i)));
+    for (int i = 0; pad && i < (int)pad->num("Count"); ++i) values.push_back(value_num(pad, "P" + std::to_string(i)));
     if (geom) *geom = pad ? (int32_t)pad->num("Geometry") : PG_NoGeometry;
-    if (offsetX) *offsetX = pad ? number_of(pad, "OffsetX") : 0;
-    if (offsetY) *offsetY = pad ? number_of(pad, "OffsetY") : 0;
-    if (rotation) *rotation = pad ? number_of(pad, "Rotation") : 0;
+    if (offsetX) *offsetX = pad ? value_num(pad, "OffsetX") : 0;
+    if (offsetY) *offsetY = pad ? value_num(pad, "OffsetY") : 0;
+    if (rotation) *rotation = pad ? value_num(pad, "Rotation") : 0;
     ret_dbls(cb, values);
     return owner != nullptr;
 }
@@ -310,13 +280,13 @@ EXPORT bool EDBPadstackDefData_GetPadParametersValue(void* h, const char* layerN
     if (!owner) return false;
     Obj* pad = find_pad(owner, padType);
     std::vector<Obj*> values;
-    for (int i = 0; pad && i < (int)pad->num("Count"); ++i) values.push_back(value_of(pad, "P" + std::to_string(i)));
+    for (int i = 0; pad && i < (int)pad->num("Count"); ++i) values.push_back(get_value(pad, "P" + std::to_string(i)));
     if (geom && pad) *geom = (int32_t)pad->num("Geometry");
     // With no pad, the offsets and rotation are zero Values of the data's context.
     Obj* src = pad ? pad : owner;
-    if (offsetX) *offsetX = pad ? value_of(src, "OffsetX") : new_value("0", server_of(src));
-    if (offsetY) *offsetY = pad ? value_of(src, "OffsetY") : new_value("0", server_of(src));
-    if (rotation) *rotation = pad ? value_of(src, "Rotation") : new_value("0", server_of(src));
+    if (offsetX) *offsetX = pad ? get_value(src, "OffsetX") : new_value("0", evaluation_server(src));
+    if (offsetY) *offsetY = pad ? get_value(src, "OffsetY") : new_value("0", evaluation_server(src));
+    if (rotation) *rotation = pad ? get_value(src, "Rotation") : new_value("0", evaluation_server(src));
     ret_objs(cb, values);
     return true;
 }
@@ -347,9 +317,9 @@ EXPORT bool EDBPadstackDefData_SetPolygonalPadParametersValue(void* h, const cha
     if (!poly) return false;
     Obj* pad = new_pad(owner, padType, PG_Polygon);
     poly_copy(poly, pad);
-    keep_value(pad, "OffsetX", offsetX);
-    keep_value(pad, "OffsetY", offsetY);
-    keep_value(pad, "Rotation", rotation);
+    set_value(pad, "OffsetX", offsetX);
+    set_value(pad, "OffsetY", offsetY);
+    set_value(pad, "Rotation", rotation);
     return true;
 }
 
@@ -367,9 +337,9 @@ EXPORT bool EDBPadstackDefData_GetPolygonalPadParameters(void* h, const char* la
     LOCK;
     Obj* pad = polygon_pad(h, layerName, layerId, padType, "EDBPadstackDefData_GetPolygonalPadParameters");
     if (polygon) *polygon = pad ? poly_copy(pad->children[0]) : nullptr;
-    if (offsetX) *offsetX = pad ? number_of(pad, "OffsetX") : 0;
-    if (offsetY) *offsetY = pad ? number_of(pad, "OffsetY") : 0;
-    if (rotation) *rotation = pad ? number_of(pad, "Rotation") : 0;
+    if (offsetX) *offsetX = pad ? value_num(pad, "OffsetX") : 0;
+    if (offsetY) *offsetY = pad ? value_num(pad, "OffsetY") : 0;
+    if (rotation) *rotation = pad ? value_num(pad, "Rotation") : 0;
     return pad != nullptr;
 }
 
@@ -380,9 +350,9 @@ EXPORT bool EDBPadstackDefData_GetPolygonalPadParametersValue(void* h, const cha
     Obj* pad = polygon_pad(h, layerName, layerId, padType, "EDBPadstackDefData_GetPolygonalPadParametersValue");
     if (!pad) return false;
     if (polygon) *polygon = poly_copy(pad->children[0]);
-    if (offsetX) *offsetX = value_of(pad, "OffsetX");
-    if (offsetY) *offsetY = value_of(pad, "OffsetY");
-    if (rotation) *rotation = value_of(pad, "Rotation");
+    if (offsetX) *offsetX = get_value(pad, "OffsetX");
+    if (offsetY) *offsetY = get_value(pad, "OffsetY");
+    if (rotation) *rotation = get_value(pad, "Rotation");
     return true;
 }
 
@@ -409,14 +379,14 @@ EXPORT double EDBPadstackDefData_GetPlatingPercentage(void* h)
 {
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_GetPlatingPercentage", "PadstackDefData");
-    return data ? number_of(data, "Plating") : 0;
+    return data ? value_num(data, "Plating") : 0;
 }
 
 EXPORT bool EDBPadstackDefData_GetPlatingPercentageValue(void* h, void** val)
 {
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_GetPlatingPercentageValue", "PadstackDefData");
-    if (val) *val = data ? value_of(data, "Plating") : nullptr;
+    if (val) *val = data ? get_value(data, "Plating") : nullptr;
     return data != nullptr;
 }
 
@@ -427,9 +397,9 @@ EXPORT bool EDBPadstackDefData_SetPlatingPercentage(void* h, void* val)
     const char* fn = "EDBPadstackDefData_SetPlatingPercentage";
     Obj* data = need(h, fn, "PadstackDefData");
     if (!data) return false;
-    double pct = eval_or_zero(value_text(val), value_server(val) ? value_server(val) : server_of(data));
+    double pct = eval_or_zero(value_text(val), value_server(val) ? value_server(val) : evaluation_server(data));
     if (pct < 0 || pct > 100) { error(std::string(fn) + ": the plating percentage " + fmt(pct) + " is not in 0..100"); return false; }
-    keep_value(data, "Plating", val);
+    set_value(data, "Plating", val);
     return true;
 }
 
@@ -460,8 +430,8 @@ EXPORT bool EDBPadstackDefData_GetSolderBallParam(void* h, double* d1, double* d
 {
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_GetSolderBallParam", "PadstackDefData");
-    if (d1) *d1 = data ? number_of(data, "SolderBallDiameter1") : 0;
-    if (d2) *d2 = data ? number_of(data, "SolderBallDiameter2") : 0;
+    if (d1) *d1 = data ? value_num(data, "SolderBallDiameter1") : 0;
+    if (d2) *d2 = data ? value_num(data, "SolderBallDiameter2") : 0;
     return data != nullptr;
 }
 
@@ -469,8 +439,8 @@ EXPORT bool EDBPadstackDefData_GetSolderBallParamValue(void* h, void** d1, void*
 {
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_GetSolderBallParamValue", "PadstackDefData");
-    if (d1) *d1 = data ? value_of(data, "SolderBallDiameter1") : nullptr;
-    if (d2) *d2 = data ? value_of(data, "SolderBallDiameter2") : nullptr;
+    if (d1) *d1 = data ? get_value(data, "SolderBallDiameter1") : nullptr;
+    if (d2) *d2 = data ? get_value(data, "SolderBallDiameter2") : nullptr;
     return data != nullptr;
 }
 
@@ -479,8 +449,8 @@ EXPORT bool EDBPadstackDefData_SetSolderBallParam(void* h, void* d1, void* d2)
     LOCK;
     Obj* data = need(h, "EDBPadstackDefData_SetSolderBallParam", "PadstackDefData");
     if (!data) return false;
-    keep_value(data, "SolderBallDiameter1", d1);
-    keep_value(data, "SolderBallDiameter2", d2);
+    set_value(data, "SolderBallDiameter1", d1);
+    set_value(data, "SolderBallDiameter2", d2);
     return true;
 }
 
@@ -618,9 +588,9 @@ EXPORT bool EDBPadstackInst_GetPosRot(void* h, double* x, double* y, double* rot
 {
     LOCK;
     Obj* inst = inst_of(h, "EDBPadstackInst_GetPosRot");
-    if (x) *x = inst ? number_of(inst, "X") : 0;
-    if (y) *y = inst ? number_of(inst, "Y") : 0;
-    if (rot) *rot = inst ? number_of(inst, "Rotation") : 0;
+    if (x) *x = inst ? value_num(inst, "X") : 0;
+    if (y) *y = inst ? value_num(inst, "Y") : 0;
+    if (rot) *rot = inst ? value_num(inst, "Rotation") : 0;
     return inst != nullptr;
 }
 
@@ -639,9 +609,9 @@ EXPORT bool EDBPadstackInst_GetPosRotValue(void* h, void** x, void** y, void** r
 {
     LOCK;
     Obj* inst = inst_of(h, "EDBPadstackInst_GetPosRotValue");
-    if (x) *x = inst ? value_of(inst, "X") : nullptr;
-    if (y) *y = inst ? value_of(inst, "Y") : nullptr;
-    if (rot) *rot = inst ? value_of(inst, "Rotation") : nullptr;
+    if (x) *x = inst ? get_value(inst, "X") : nullptr;
+    if (y) *y = inst ? get_value(inst, "Y") : nullptr;
+    if (rot) *rot = inst ? get_value(inst, "Rotation") : nullptr;
     return inst != nullptr;
 }
 
@@ -650,9 +620,9 @@ EXPORT bool EDBPadstackInst_SetPosRotValue(void* h, void* x, void* y, void* rot)
     LOCK;
     Obj* inst = inst_of(h, "EDBPadstackInst_SetPosRotValue");
     if (!inst) return false;
-    keep_value(inst, "X", x);
-    keep_value(inst, "Y", y);
-    keep_value(inst, "Rotation", rot);
+    set_value(inst, "X", x);
+    set_value(inst, "Y", y);
+    set_value(inst, "Rotation", rot);
     return true;
 }
 
@@ -661,7 +631,7 @@ EXPORT bool EDBPadstackInst_GetHoleOverrides(void* h, bool* isOverride, double* 
     LOCK;
     Obj* inst = inst_of(h, "EDBPadstackInst_GetHoleOverrides");
     if (isOverride) *isOverride = inst && inst->num("HoleOverride");
-    if (diameter) *diameter = inst ? number_of(inst, "HoleDiameter") : 0;
+    if (diameter) *diameter = inst ? value_num(inst, "HoleDiameter") : 0;
     return inst != nullptr;
 }
 
@@ -680,7 +650,7 @@ EXPORT bool EDBPadstackInst_GetHoleOverridesValue(void* h, bool* isOverride, voi
     LOCK;
     Obj* inst = inst_of(h, "EDBPadstackInst_GetHoleOverridesValue");
     if (isOverride) *isOverride = inst && inst->num("HoleOverride");
-    if (diameter) *diameter = inst ? value_of(inst, "HoleDiameter") : nullptr;
+    if (diameter) *diameter = inst ? get_value(inst, "HoleDiameter") : nullptr;
     return inst != nullptr;
 }
 
@@ -690,7 +660,7 @@ EXPORT bool EDBPadstackInst_SetHoleOverridesValue(void* h, int32_t isOverride, v
     Obj* inst = inst_of(h, "EDBPadstackInst_SetHoleOverridesValue");
     if (!inst) return false;
     inst->d["HoleOverride"] = isOverride != 0;
-    keep_value(inst, "HoleDiameter", diameter);
+    set_value(inst, "HoleDiameter", diameter);
     return true;
 }
 
@@ -737,7 +707,7 @@ EXPORT bool EDBPadstackInst_SetBackDrillByLayerValue(void* h, void* hLayer, void
     LOCK;
     Obj* inst;
     if (!set_drill_layer(h, hLayer, fromBottom, "EDBPadstackInst_SetBackDrillByLayerValue", inst)) return false;
-    keep_value(inst, drill_key(fromBottom, "Diameter"), diameter);
+    set_value(inst, drill_key(fromBottom, "Diameter"), diameter);
     return true;
 }
 
@@ -753,7 +723,7 @@ EXPORT bool EDBPadstackInst_GetBackDrillByLayer(void* h, void** layer, double* d
     LOCK;
     Obj* inst = drilled(h, fromBottom, BD_Layer, "EDBPadstackInst_GetBackDrillByLayer");
     if (layer) *layer = inst ? layer_handle(inst, drill_key(fromBottom, "Layer")) : nullptr;
-    if (diameter) *diameter = inst ? number_of(inst, drill_key(fromBottom, "Diameter")) : 0;
+    if (diameter) *diameter = inst ? value_num(inst, drill_key(fromBottom, "Diameter")) : 0;
     return inst != nullptr;
 }
 
@@ -763,7 +733,7 @@ EXPORT bool EDBPadstackInst_GetBackDrillByLayerValue(void* h, void** layer, void
     Obj* inst = drilled(h, fromBottom, BD_Layer, "EDBPadstackInst_GetBackDrillByLayerValue");
     if (!inst) return false;
     if (layer) *layer = layer_handle(inst, drill_key(fromBottom, "Layer"));
-    if (diameter) *diameter = value_of(inst, drill_key(fromBottom, "Diameter"));
+    if (diameter) *diameter = get_value(inst, drill_key(fromBottom, "Diameter"));
     return true;
 }
 
@@ -791,8 +761,8 @@ EXPORT bool EDBPadstackInst_SetBackDrillByDepthValue(void* h, void* depth, void*
     LOCK;
     Obj* inst = set_drill_depth(h, fromBottom, "EDBPadstackInst_SetBackDrillByDepthValue");
     if (!inst) return false;
-    keep_value(inst, drill_key(fromBottom, "Depth"), depth);
-    keep_value(inst, drill_key(fromBottom, "Diameter"), diameter);
+    set_value(inst, drill_key(fromBottom, "Depth"), depth);
+    set_value(inst, drill_key(fromBottom, "Diameter"), diameter);
     return true;
 }
 
@@ -800,8 +770,8 @@ EXPORT bool EDBPadstackInst_GetBackDrillByDepth(void* h, double* depth, double* 
 {
     LOCK;
     Obj* inst = drilled(h, fromBottom, BD_Depth, "EDBPadstackInst_GetBackDrillByDepth");
-    if (depth) *depth = inst ? number_of(inst, drill_key(fromBottom, "Depth")) : 0;
-    if (diameter) *diameter = inst ? number_of(inst, drill_key(fromBottom, "Diameter")) : 0;
+    if (depth) *depth = inst ? value_num(inst, drill_key(fromBottom, "Depth")) : 0;
+    if (diameter) *diameter = inst ? value_num(inst, drill_key(fromBottom, "Diameter")) : 0;
     return inst != nullptr;
 }
 
@@ -810,8 +780,8 @@ EXPORT bool EDBPadstackInst_GetBackDrillByDepthValue(void* h, void** depth, void
     LOCK;
     Obj* inst = drilled(h, fromBottom, BD_Depth, "EDBPadstackInst_GetBackDrillByDepthValue");
     if (!inst) return false;
-    if (depth) *depth = value_of(inst, drill_key(fromBottom, "Depth"));
-    if (diameter) *diameter = value_of(inst, drill_key(fromBottom, "Diameter"));
+    if (depth) *depth = get_value(inst, drill_key(fromBottom, "Depth"));
+    if (diameter) *diameter = get_value(inst, drill_key(fromBottom, "Diameter"));
     return true;
 }
 
