@@ -101,6 +101,24 @@ namespace Melmedex.Prireza.Tests
         }
 
         [Fact]
+        public void LayersOfAFreeCollectionEvaluateInTheServerOfTheirVariables()
+        {
+            using var t = new TestDb();
+            var vs = t.Cell.GetVariableServer();
+            Assert.True(vs.AddVariable("hcore", new Value("0.5mm")));
+            var lc = new LayerCollection();
+            lc.AddLayerTop(new StackupLayer("CORE", LayerType.DielectricLayer, new Value("hcore", vs), 0, "FR4"));
+            lc.AddLayerTop(Sig("TOP", 20 * um));
+            Assert.Equal(500 * um, Stack(lc)[0].GetLowerElevation(), 12);
+            Assert.True(lc.IsValid());
+            Assert.True(t.Layout.SetLayerCollection(lc));
+            var layers = Stack(t.Layout.GetLayerCollection());
+            Assert.Equal((500 * um, 500 * um), (layers[1].GetThickness(), layers[0].GetLowerElevation()));
+            Assert.True(vs.SetVariableValue("hcore", new Value("0.7mm")));
+            Assert.Equal(700 * um, layers[0].GetLowerElevation(), 12);
+        }
+
+        [Fact]
         public void LayerPropertiesAreKept()
         {
             using var t = new TestDb();

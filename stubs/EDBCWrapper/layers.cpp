@@ -105,6 +105,15 @@ static size_t index_of(const Obj* lc, const Obj* l)
     return std::find(ch.begin(), ch.end(), l) - ch.begin();
 }
 
+// The layers of a collection evaluate their texts in one server: a free collection takes that of a layer copy
+// placed in it (evaluation_server finds it through the owner).
+static Obj* place_copy(Obj* lc, Obj* lyr)
+{
+    Obj* copy = clone(lyr, lc);
+    if (Obj* s = copy->ref("Server"); s && !evaluation_server(lc)) lc->r["Server"] = s;
+    return copy;
+}
+
 // A copy of lyr placed at index among lc's children (the end for npos), with a name free in lc.
 static Obj* insert_copy(void* hlc, void* hlyr, size_t index, const char* fn)
 {
@@ -112,7 +121,7 @@ static Obj* insert_copy(void* hlc, void* hlyr, size_t index, const char* fn)
     Obj* lyr = need(hlyr, fn, "Layer");
     if (!lc || !lyr) return nullptr;
     if (find_kid(lc, "Layer", lyr->name())) { error(std::string(fn) + ": the name " + lyr->name() + " is already taken"); return nullptr; }
-    Obj* copy = clone(lyr, lc);
+    Obj* copy = place_copy(lc, lyr);
     move_to(lc, copy, index);
     assign_id(lc, copy);
     restack(lc);
@@ -520,7 +529,7 @@ EXPORT bool EDBLayerCollection_AddLayers(void* h, void** lyrs, int32_t size)
     if (!lc) return false;
     for (Obj* l : handles(lyrs, size))
         if (l->kind != "Layer") { error("EDBLayerCollection_AddLayers: a " + l->kind + " is no layer"); return false; }
-    for (Obj* l : handles(lyrs, size)) assign_id(lc, clone(l, lc));
+    for (Obj* l : handles(lyrs, size)) assign_id(lc, place_copy(lc, l));
     restack(lc);
     return true;
 }
