@@ -5,6 +5,9 @@ using System.Linq;
 using Melmedex.Prireza.Edb;
 using Melmedex.Prireza.Edb.Cell;
 using Melmedex.Prireza.Edb.Cell.Hierarchy;
+using PadstackInstance = Melmedex.Prireza.Edb.Cell.Primitive.PadstackInstance;
+using Melmedex.Prireza.Edb.Definition;
+using Melmedex.Prireza.Edb.Geometry;
 using Melmedex.Prireza.Edb.Utility;
 using Melmedex.Prireza.SimSetupData.Data;
 using Melmedex.Prireza.SimSetupData.Data.SIwave;
@@ -109,6 +112,45 @@ namespace Melmedex.Prireza.Tests
             Database reopened = Database.Open(b.Folder, true);
             Layout midLayout = Cell.FindByName(reopened, CellType.CircuitCell, "mid").GetLayout();
             Assert.Equal("sub", CellInstance.FindByName(midLayout, "U2").GetReferenceLayout().GetCell().GetName());
+            reopened.Close();
+        }
+
+        [Fact]
+        public void CopyCellsIntoAnotherDatabaseBringsTheDefinitionsAlong()
+        {
+            using var a = new TestDb("brd");
+            using var b = new TestDb("other");
+            MaterialDef.Create(a.Db, "copper");
+            MaterialDef.Create(a.Db, "FR4");
+            var lc = new LayerCollection();
+            lc.AddLayerBottom(new StackupLayer("top", LayerType.SignalLayer, new Value("35um"), new Value("0.235mm"), "copper"));
+            lc.AddLayerBottom(new StackupLayer("diel", LayerType.DielectricLayer, new Value("0.2mm"), new Value("35um"), "FR4"));
+            lc.AddLayerBottom(new StackupLayer("bot", LayerType.SignalLayer, new Value("35um"), new Value(0), "copper"));
+            Assert.True(a.Layout.SetLayerCollection(lc));
+            var top = a.Layout.GetLayerCollection().Layers(LayerTypeSet.SignalLayerSet).First();
+            Net n1 = Net.Create(a.Layout, "N1");
+            foreach (var (name, def) in new[] { ("v1", "via10"), ("v2", "via20") })
+                PadstackInstance.Create(a.Layout, n1, name, PadstackDef.Create(a.Db, def), new PointData(0, 0), new Value(0), top, top, null, null);
+            ComponentDef.Create(a.Db, "RES0402", Cell.Create(a.Db, CellType.FootprintCell, "fp"));
+            Component.Create(a.Layout, "R1", "RES0402");
+            PadstackDef.Create(b.Db, "via20");
+            Cell copy = b.Db.CopyCells(new List<Cell> { a.Cell })[0];
+            a.Db.Close();
+            void Check(Database db, Layout layout)
+            {
+                var defs = layout.PadstackInstances.Select(p => p.GetPadstackDef()).ToList();
+                Assert.Equal(new[] { "via10", "via20" }, defs.Select(d => d.GetName()));
+                Assert.True(defs.All(d => d.IsSameAs(PadstackDef.FindByName(db, d.GetName()))));
+                Assert.Equal(new[] { "via10", "via20" }, db.PadstackDefs.Select(d => d.GetName()).OrderBy(n => n));
+                Assert.Equal(new[] { "RES0402" }, db.ComponentDefs.Select(d => d.GetName()));
+                Assert.Equal("RES0402", Component.FindByName(layout, "R1").GetComponentDef().GetName());
+                Assert.Equal("fp", db.ComponentDefs.Single().GetFootprintCell().GetName());
+                Assert.Equal(new[] { "FR4", "copper" }, db.MaterialDefs.Select(m => m.GetName()).OrderBy(n => n, StringComparer.Ordinal));
+            }
+            Check(b.Db, copy.GetLayout());
+            Assert.True(b.Db.Save());
+            Database reopened = Database.Open(b.Folder, true);
+            Check(reopened, Cell.FindByName(reopened, CellType.CircuitCell, "brd").GetLayout());
             reopened.Close();
         }
 

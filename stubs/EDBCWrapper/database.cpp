@@ -5,6 +5,7 @@
 #include <algorithm>
 #include <clocale>
 #include <filesystem>
+#include <functional>
 
 namespace fs = std::filesystem;
 
@@ -157,19 +158,45 @@ EXPORT int32_t EDB_GetVersionByRelease(const char* release, StrCb cb)
     return true;
 }
 
+static bool ends_with(const std::string& s, const std::string& end) { return s.size() >= end.size() && s.compare(s.size() - end.size(), end.size(), end) == 0; }
+
 // The cells are copied as one set: the cells that their cell instances place come along (transitively) and
-// the copies' instances place the copies.
+// the copies' instances place the copies. Copied into another database, the definitions of the source
+// database that the set refers to (by reference, or a material by a text whose key ends in "Material") come
+// along in the set, a component definition's footprint cell too; where the database already holds a
+// definition of that kind and name, the copies refer to that one instead.
 EXPORT bool EDB_CopyCells(void* h, void** cells, int32_t count, LongVecCb cb)
 {
     LOCK;
     Obj* db = need(h, "EDB_CopyCells", "Database");
-    std::vector<Obj*> set;
+    std::vector<Obj*> set, defs;
+    std::map<const Obj*, Obj*> held;
     auto add = [&](Obj* c) { if (c->kind == "Cell" && std::find(set.begin(), set.end(), c) == set.end()) set.push_back(c); };
+    auto use = [&](Obj* d) {
+        if (!d || !d->owner || d->owner->kind != "Database" || d->owner == db) return;
+        if (d->kind == "Cell") add(d);
+        else if (ends_with(d->kind, "Def") && !held.count(d) && std::find(defs.begin(), defs.end(), d) == defs.end()) {
+            if (Obj* mine = find_kid(db, d->kind, d->name())) held[d] = mine;
+            else defs.push_back(d);
+        }
+    };
+    std::function<void(Obj*)> scan = [&](Obj* o) {
+        for (auto& [key, target] : o->r) use(live(target));
+        for (auto& [key, text] : o->s)
+            if (ends_with(key, "Material")) use(find_kid(ancestor(o, "Database"), "MaterialDef", text));
+        for (Obj* c : o->children) scan(c);
+    };
     for (Obj* c : handles(cells, count)) add(c);
-    for (size_t i = 0; i < set.size(); ++i)
+    for (size_t i = 0, j = 0; i < set.size() || j < defs.size();) {
+        if (i == set.size()) { scan(defs[j++]); continue; }
         for (Obj* ci : kids(layout_of_cell(set[i]), "CellInstance"))
             if (Obj* placed = ci->ref("ReferenceLayout")) add(placed->owner);
-    std::vector<Obj*> copies = db ? clone_all(std::vector<const Obj*>(set.begin(), set.end()), db) : std::vector<Obj*>();
+        scan(set[i++]);
+    }
+    std::vector<const Obj*> srcs(set.begin(), set.end());
+    srcs.insert(srcs.end(), defs.begin(), defs.end());
+    std::vector<Obj*> copies = db ? clone_all(srcs, db, held) : std::vector<Obj*>();
+    copies.resize(db ? set.size() : 0);
     for (Obj* copy : copies) {
         std::string base = copy->name(), name = base;
         for (int k = 1; !kids(db, "Cell").empty(); ++k) {

@@ -155,15 +155,16 @@ static Obj* clone_into(const Obj* src, Obj* owner, std::map<const Obj*, Obj*>& m
     return o;
 }
 
-std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner)
+std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner, const std::map<const Obj*, Obj*>& kept)
 {
-    std::map<const Obj*, Obj*> map;
+    std::map<const Obj*, Obj*> map = kept;
     std::vector<Obj*> out;
     for (const Obj* src : srcs) out.push_back(clone_into(src, owner, map));
     // References and id lists inside the copied trees point at the copies.
     std::map<int64_t, Obj*> byId;
     for (auto& [from, to] : map) byId[from->id] = to;
     for (auto& [from, to] : map) {
+        if (kept.count(from)) continue;
         for (auto& [key, target] : to->r)
             if (map.count(target)) target = map[target];
         remap_ids(to, byId);

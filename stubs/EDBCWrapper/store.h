@@ -58,8 +58,9 @@ Obj* need(void* h, const char* fn);                  // live(h), else an Error m
 Obj* need(void* h, const char* fn, const std::string& kind); // also checks the kind
 void kill(Obj* o);                                   // unlinks from the owner and marks dead (with children)
 Obj* clone(const Obj* src, Obj* owner);              // copies properties and children
-// Copies several trees as one set: references between them point at the copies.
-std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner);
+// Copies several trees as one set: references between them point at the copies, and references to a key of
+// kept at its value.
+std::vector<Obj*> clone_all(const std::vector<const Obj*>& srcs, Obj* owner, const std::map<const Obj*, Obj*>& kept = {});
 std::vector<Obj*> kids(const Obj* owner, const std::string& kind, int32_t type = -1);
 Obj* find_kid(const Obj* owner, const std::string& kind, const std::string& name);
 // Creates a named child after checking a live owner, a non-empty name and a name free among the siblings of
