@@ -5,13 +5,13 @@ using System.Linq;
 using Melmedex.Prireza.Edb;
 using Melmedex.Prireza.Edb.Cell;
 using Melmedex.Prireza.Edb.Cell.Hierarchy;
-using PadstackInstance = Melmedex.Prireza.Edb.Cell.Primitive.PadstackInstance;
 using Melmedex.Prireza.Edb.Definition;
 using Melmedex.Prireza.Edb.Geometry;
 using Melmedex.Prireza.Edb.Utility;
 using Melmedex.Prireza.SimSetupData.Data;
 using Melmedex.Prireza.SimSetupData.Data.SIwave;
 using Xunit;
+using PadstackInstance = Melmedex.Prireza.Edb.Cell.Primitive.PadstackInstance;
 
 namespace Melmedex.Prireza.Tests
 {

@@ -158,8 +158,6 @@ EXPORT int32_t EDB_GetVersionByRelease(const char* release, StrCb cb)
     return true;
 }
 
-static bool ends_with(const std::string& s, const std::string& end) { return s.size() >= end.size() && s.compare(s.size() - end.size(), end.size(), end) == 0; }
-
 // The cells are copied as one set: the cells that their cell instances place come along (transitively) and
 // the copies' instances place the copies. Copied into another database, the definitions of the source
 // database that the set refers to (by reference, or a material by a text whose key ends in "Material") come

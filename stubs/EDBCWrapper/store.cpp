@@ -130,13 +130,13 @@ void kill(Obj* o)
         if (dbs[i] == o) { dbs.erase(dbs.begin() + i); break; }
 }
 
-static bool ends_with_ids(const std::string& key) { return key.size() >= 3 && key.compare(key.size() - 3, 3, "Ids") == 0; }
+bool ends_with(const std::string& s, const std::string& end) { return s.size() >= end.size() && s.compare(s.size() - end.size(), end.size(), end) == 0; }
 
 // Points the id lists of o at the objects that byId gives for the ids they hold.
 static void remap_ids(Obj* o, const std::map<int64_t, Obj*>& byId)
 {
     for (auto& [key, ids] : o->v)
-        if (ends_with_ids(key))
+        if (ends_with(key, "Ids"))
             for (double& id : ids) {
                 auto it = byId.find((int64_t)id);
                 if (it != byId.end()) id = (double)it->second->id;

@@ -73,6 +73,7 @@ std::vector<Obj*>& databases();                      // the open databases
 
 // Results
 inline std::string cstr(const char* text) { return text ? text : ""; }
+bool ends_with(const std::string& s, const std::string& end);
 void ret_str(StrCb cb, const std::string& text);
 void ret_longs(LongVecCb cb, const std::vector<int64_t>& values);
 void ret_objs(LongVecCb cb, const std::vector<Obj*>& objs);
