@@ -81,6 +81,7 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
         internal NetlistModel(System.IntPtr hdl) : base(hdl) { }
         public NetlistModel() : base(EDBNetlistModel_New())
         {
+            IsOwner = true;
             Melmedex.Prireza.Edb.Utility.EDBExceptionThrowingClass.HandleErrors(null);
         }
         /// <summary>
@@ -137,6 +138,7 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
         internal PinPairModel(System.IntPtr hdl) : base(hdl) { }
         public PinPairModel() : base(EDBRLCPinPairModel_New())
         {
+            IsOwner = true;
             Melmedex.Prireza.Edb.Utility.EDBExceptionThrowingClass.HandleErrors(null);
         }
         /// <summary>
@@ -241,6 +243,7 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
         internal SParameterModel(System.IntPtr hdl) : base(hdl) { }
         public SParameterModel() : base(EDBSParameterModel_New())
         {
+            IsOwner = true;
             Melmedex.Prireza.Edb.Utility.EDBExceptionThrowingClass.HandleErrors(null);
         }
         /// <summary>
@@ -304,6 +307,7 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
         internal SPICEModel(System.IntPtr hdl) : base(hdl) { }
         public SPICEModel() : base(EDBSPICEModel_New())
         {
+            IsOwner = true;
             Melmedex.Prireza.Edb.Utility.EDBExceptionThrowingClass.HandleErrors(null);
         }
         /// <summary>
