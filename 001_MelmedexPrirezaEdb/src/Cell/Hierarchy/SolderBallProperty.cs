@@ -30,10 +30,10 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
         private static extern int EDBSolderBallProperty_GetShape(IntPtr hdl);
 
         /// <summary>
-        /// With no U1 attribute, this bool return is marshaled as a four-byte value, unlike the
-        /// other setters.
+        /// This bool return is marshaled as a one-byte value, like the other setters.
         /// </summary>
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.U1)]
         private static extern bool EDBSolderBallProperty_SetShape(IntPtr hdl, SolderballShape shape);
 
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]
