@@ -286,6 +286,7 @@ namespace Melmedex.Prireza.Edb.Cell
         }
         public bool SetProductProperty(ProductId productId, int attributeId, string value)
         {
+            ThrowIfRO();
             return EDBExceptionThrowingClass.HandleErrors(EDBLayer_SetProductProperty(this.EDBHandle, productId, attributeId, value.ToString()));
         }
         public IEnumerable<int> GetProductPropertyIds(ProductId productId)
