@@ -4,6 +4,7 @@ using Melmedex.Prireza.Edb.Utility;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Melmedex.Prireza.Edb.Cell
 {
@@ -54,9 +55,9 @@ namespace Melmedex.Prireza.Edb.Cell
                 && type == 1) //EDBAPI_BASE_TYPE.GLOBAL_DOUBLE
             {
                 double val = 0.0;
-                // Parsing uses the current culture. A native "1.5" may fail to parse where the
-                // decimal separator is a comma.
-                if (double.TryParse(rvc.StringReturnValue, out val)) { propertyValue = val; return EDBExceptionThrowingClass.HandleErrors(true); }
+                // Parsing uses the invariant culture, so a native "1.5" parses the same whatever
+                // the current decimal separator is.
+                if (double.TryParse(rvc.StringReturnValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val)) { propertyValue = val; return EDBExceptionThrowingClass.HandleErrors(true); }
             }
             return EDBExceptionThrowingClass.HandleErrors(false);
         }
@@ -90,10 +91,10 @@ namespace Melmedex.Prireza.Edb.Cell
             ProductId productId, int attributeId, double value,
             double defaultValue = 0.0)
         {
-            // value.ToString() depends on the culture, so the native side may receive a comma as
-            // the decimal separator.
+            // Values are formatted with the invariant culture, so the native side always
+            // receives a dot as the decimal separator.
             return EDBExceptionThrowingClass.HandleErrors(
-                EDBLayoutObj_SetProductProperty(EDBHandle, GetObjType(), productId, attributeId, 1, value.ToString(), defaultValue.ToString()));
+                EDBLayoutObj_SetProductProperty(EDBHandle, GetObjType(), productId, attributeId, 1, value.ToString(CultureInfo.InvariantCulture), defaultValue.ToString(CultureInfo.InvariantCulture)));
         }
 
         public bool SetProductProperty(
