@@ -245,9 +245,9 @@ namespace Melmedex.Prireza.Edb.Cell.Primitive
         public Primitive GetOwner()
         {
             var ownerPtr = EDBPrimitive_GetOwner(EDBHandle);
-            // The owner is wrapped as a plain Primitive without the type dispatch in Create, so it
-            // is never a Rectangle, Circle or other subclass instance.
-            var ownerPrimitive = new Primitive(ownerPtr);
+            // The owner is wrapped through the type dispatch in Create, so it is the matching
+            // Rectangle, Circle or other subclass instance; without an owner it is a null Primitive.
+            var ownerPrimitive = ownerPtr == IntPtr.Zero ? new Primitive(ownerPtr) : Create(ownerPtr);
             return EDBExceptionThrowingClass.HandleErrors(ownerPrimitive);
         }
 
@@ -287,16 +287,16 @@ namespace Melmedex.Prireza.Edb.Cell.Primitive
         /// </summary>
         /// <param name="material">The material property of the primitive, provided as a ref ascii value.</param>
         /// <param name="solveInside">Whether the solver should consider the inside of the primitive for a solution, passed by reference.</param>
-        /// <returns>True after the primitive's HFSS properties are retrieved.</returns>
+        /// <returns>True if the primitive's HFSS properties were retrieved, otherwise false.</returns>
         public virtual bool GetHfssProp(ref string material, ref bool solveInside)
         {
             // The native call hands the material string back through the capturer's callback.
             // StringReturnValue must only be read after the call returns.
             var materialProp = new NonNullReturnValueCapturer();
-            EDBExceptionThrowingClass.HandleErrors(EDBPrimitive_GetHfssProp(EDBHandle, materialProp.AsciiStringSetter(), ref solveInside));
+            bool getSuccess = EDBExceptionThrowingClass.HandleErrors(EDBPrimitive_GetHfssProp(EDBHandle, materialProp.AsciiStringSetter(), ref solveInside));
             material = materialProp.StringReturnValue;
-            // Always returns true; a failed native call surfaces only through HandleErrors above.
-            return true;
+            // Returns the native result; a failed native call also surfaces through HandleErrors above.
+            return getSuccess;
         }
 
         /// <summary>
