@@ -83,6 +83,7 @@ namespace Melmedex.Prireza.Edb.Definition
         static extern System.IntPtr EDBApdBondwireDef_Create(System.IntPtr hDb, string name);
 
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.U1)]
         static extern bool EDBApdBondwireDef_LoadDefinitionsFromFile(System.IntPtr hDb, string xmlFileName);
 
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]
