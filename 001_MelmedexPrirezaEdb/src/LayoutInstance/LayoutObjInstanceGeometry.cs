@@ -257,7 +257,7 @@ namespace Melmedex.Prireza.Edb.LayoutInstance
             }
             else
             {
-                EDBLayoutObjInstanceGeometryIter_MoveNext(mOwner.EDBHandle, this.EDBHandle);
+                this.EDBHandle = EDBLayoutObjInstanceGeometryIter_MoveNext(mOwner.EDBHandle, this.EDBHandle);
             }
             // A null result means the handle was zero or the type code is unknown, and both end
             // iteration.
