@@ -163,13 +163,15 @@ namespace Melmedex.Prireza.Edb.Utility
         }
 
         /// <summary>
-        /// The raw handle goes through the internal constructor, so this result has IsOwner false
-        /// and the finalizer will not delete it.
+        /// The raw handle goes through the internal constructor and is then marked as owned, so
+        /// the finalizer deletes it.
         /// </summary>
         public static Transform3D CreateFromAxisAndAngle(Point3DData axis, double angRad)
         {
             var hdl = EDBTransform3D_CreateRotationFromAxisAndAngle(axis.X, axis.Y, axis.Z, angRad);
-            return new Transform3D(hdl);
+            var result = new Transform3D(hdl);
+            result.IsOwner = true;
+            return result;
         }
 
         public Transform3D(Point3DData fraxis, Point3DData toaxis)
@@ -219,12 +221,14 @@ namespace Melmedex.Prireza.Edb.Utility
         }
 
         /// <summary>
-        /// The combined handle is wrapped by the internal constructor, so the result is marked as
-        /// not owning its handle.
+        /// The combined handle is wrapped by the internal constructor, and the result is then
+        /// marked as owning its handle.
         /// </summary>
         public static Transform3D operator + (Transform3D a, Transform3D b)
         {
-            return new Transform3D(EDBTransform3D_OperatorPlus(a.EDBHandle, b.EDBHandle));
+            var result = new Transform3D(EDBTransform3D_OperatorPlus(a.EDBHandle, b.EDBHandle));
+            result.IsOwner = true;
+            return result;
         }
 
         public Point3DData TransformPoint(Point3DData pnt)
