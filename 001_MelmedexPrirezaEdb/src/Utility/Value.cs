@@ -4,6 +4,7 @@ using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 
@@ -67,7 +68,9 @@ namespace Melmedex.Prireza.Edb.Utility
             else
             {
                 // Builds text such as "1.5+2j" from (1.5, 2) for the native parser.
-                stringValue = complexNumber.Item1+ "+" + complexNumber.Item2+"j";
+                stringValue = complexNumber.Item1.ToString("R", CultureInfo.InvariantCulture)
+                    + (complexNumber.Item2 < 0 ? "" : "+")
+                    + complexNumber.Item2.ToString("R", CultureInfo.InvariantCulture) + "j";
                 doubleValue = 0;
                 EDBHandle = EDBValue_CreateValue(stringValue, IntPtr.Zero);
             }
@@ -119,7 +122,7 @@ namespace Melmedex.Prireza.Edb.Utility
         public static implicit operator Value(string str)
         {
             double number = 0;
-            if (double.TryParse(str, out number))
+            if (double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
             {
                 return EDBExceptionThrowingClass.HandleErrors(new Value(number));
             }
@@ -155,7 +158,7 @@ namespace Melmedex.Prireza.Edb.Utility
             if (EDBHandle == IntPtr.Zero)
             {
                 double number = 0;
-                double.TryParse(stringValue, out number);
+                double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number);
                 return EDBExceptionThrowingClass.HandleErrors(number);
             }
 
@@ -168,7 +171,7 @@ namespace Melmedex.Prireza.Edb.Utility
             {
                 // The "R" format keeps the double exact when the text is parsed back, as
                 // GetValueHandle does.
-                return EDBExceptionThrowingClass.HandleErrors(doubleValue.ToString("R"));
+                return EDBExceptionThrowingClass.HandleErrors(doubleValue.ToString("R", CultureInfo.InvariantCulture));
             }
 
             // Text is read from the native side only once, and only for handle-backed values, and
