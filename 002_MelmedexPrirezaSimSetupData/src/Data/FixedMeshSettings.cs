@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -46,7 +47,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteStartElement("FixedMeshSettings");
             writer.WriteElementString("UseEdgeMesh", m_UseEdgeMesh.ToString());
             writer.WriteElementString("UseEdgeMeshAbsLength", m_UseEdgeMeshAbsLength.ToString());
-            writer.WriteElementString("EdgeMeshRatio", m_EdgeMeshRatio.ToString());
+            writer.WriteElementString("EdgeMeshRatio", m_EdgeMeshRatio.ToString(CultureInfo.InvariantCulture));
             // Calling ToString on a string throws if EdgeMeshAbsLength is set to null, unlike the
             // other string fields.
             writer.WriteElementString("EdgeMeshAbsLength", m_EdgeMeshAbsLength.ToString());
