@@ -198,8 +198,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
             afd.AdaptiveFrequency = "10e9";
             m_BroadbandFrequencyDataList.Add(afd);
             m_MultiFrequencyDataList = new List<AdaptiveFrequencyData>();
-            // The multi-frequency list here holds the same 10e9 instance as the broadband list's
-            // second entry, so edits to one show in the other.
+            // The multi-frequency list holds its own 10e9 point, apart from the broadband list's.
+            afd = new AdaptiveFrequencyData(type);
+            afd.AdaptiveFrequency = "10e9";
             m_MultiFrequencyDataList.Add(afd);
 
             m_DoAdaptive = true;
