@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 using Melmedex.Prireza.SimSetupData.Data;
@@ -21,7 +22,7 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
         public LNASimulationSettings()
         {
             m_GroupDelay                        = false;
-            // The default step of 0.1 is stored as a double and written with the current culture's
+            // The default step of 0.1 is stored as a double and written with the invariant culture's
             // number format.
             m_Perturbation                      = 0.1;
             m_Noise                             = false;
@@ -89,9 +90,9 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
             base.ToXML(writer);
 
             writer.WriteElementString("GroupDelay",             m_GroupDelay.ToString());
-            // Double.ToString uses the current culture, so 0.1 may come out as "0,1" on a machine
-            // with a comma decimal separator.
-            writer.WriteElementString("Perturbation",           m_Perturbation.ToString());
+            // Written with the invariant culture, so 0.1 comes out as "0.1" on every machine,
+            // including those with a comma decimal separator.
+            writer.WriteElementString("Perturbation",           m_Perturbation.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("Noise",                  m_Noise.ToString());
             // The element keeps the underscore, unlike UsePDResults in the quick eye setup.
             writer.WriteElementString("Skip_DC",                m_Skip_DC.ToString());
