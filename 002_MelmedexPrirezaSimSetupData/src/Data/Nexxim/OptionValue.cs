@@ -182,7 +182,7 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
 
         public override void ToXML(XmlWriter writer)
         {
-            writer.WriteElementString(m_OptionName, m_Value.ToString());
+            writer.WriteElementString(m_OptionName, m_Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 
