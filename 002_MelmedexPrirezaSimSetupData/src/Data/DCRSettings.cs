@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -79,10 +80,10 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("ConductionMaxPasses", m_ConductionMaxPasses.ToString());
             writer.WriteElementString("ConductionMinPasses", m_ConductionMinPasses.ToString());
             writer.WriteElementString("ConductionMinConvergedPasses", m_ConductionMinConvergedPasses.ToString());
-            // Doubles are written with the current culture, so 1.0 appears as "1", and in some
-            // cultures decimals use a comma.
-            writer.WriteElementString("ConductionPerError", m_ConductionPerError.ToString());
-            writer.WriteElementString("ConductionPerRefine", m_ConductionPerRefine.ToString());
+            // Doubles are written with the invariant culture, so 1.0 appears as "1", and decimals
+            // use a dot.
+            writer.WriteElementString("ConductionPerError", m_ConductionPerError.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("ConductionPerRefine", m_ConductionPerRefine.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -139,10 +140,10 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("UseDefeatureAbsLength", m_UseDefeatureAbsLength.ToString());
             writer.WriteElementString("RemoveFloatingGeometry", m_RemoveFloatingGeometry.ToString());
             // The absolute length is a string and is written verbatim; the remaining numbers use
-            // current-culture formatting.
+            // invariant-culture formatting.
             writer.WriteElementString("DefeatureAbsLength", m_DefeatureAbsLength);
-            writer.WriteElementString("DefeatureRatio", m_DefeatureRatio.ToString());
-            writer.WriteElementString("SmallVoidArea", m_SmallVoidArea.ToString());
+            writer.WriteElementString("DefeatureRatio", m_DefeatureRatio.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("SmallVoidArea", m_SmallVoidArea.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("HealingOption", m_HealingOption.ToString());
             writer.WriteElementString("ModelType", m_ModelType.ToString());
             writer.WriteEndElement();

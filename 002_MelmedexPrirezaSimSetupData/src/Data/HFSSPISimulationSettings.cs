@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -39,9 +40,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
         {
             writer.WriteStartElement("HFSSRegionComputeResource");
             writer.WriteElementString("RegionID", m_regionID.ToString());
-            // Written with the current culture's number format, so the decimal separator follows
-            // the machine locale.
-            writer.WriteElementString("ComputeResourcePercentage", m_computeResourcePercentage.ToString());
+            // Written with the invariant culture's number format, so the decimal separator is a
+            // dot whatever the machine locale.
+            writer.WriteElementString("ComputeResourcePercentage", m_computeResourcePercentage.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -45,7 +46,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
         public void ToXML(XmlWriter writer)
         {
             writer.WriteStartElement("HFSSPortSettings");
-            writer.WriteElementString("MaxDeltaZ0", m_MaxDeltaZ0.ToString());
+            writer.WriteElementString("MaxDeltaZ0", m_MaxDeltaZ0.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("SetTrianglesWavePort", m_SetTrianglesWavePort.ToString());
             writer.WriteElementString("MinTrianglesWavePort", m_MinTrianglesWavePort.ToString());
             writer.WriteElementString("MaxTrianglesWavePort", m_MaxTrianglesWavePort.ToString());

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 using System;
@@ -78,7 +79,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("OrderBasis", m_OrderBasis.ToString());
             // The solver is written by enum name, e.g. "kDirectSolver".
             writer.WriteElementString("SolverType", m_SolverType.ToString());
-            writer.WriteElementString("RelativeResidual", m_RelativeResidual.ToString());
+            writer.WriteElementString("RelativeResidual", m_RelativeResidual.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("UseShellElements", m_UseShellElements.ToString());
             writer.WriteElementString("EnhancedLowFreqAccuracy", m_EnhancedLowFreqAccuracy.ToString());
             writer.WriteEndElement();

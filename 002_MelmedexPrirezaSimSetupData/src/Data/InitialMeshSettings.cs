@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -46,8 +47,8 @@ namespace Melmedex.Prireza.SimSetupData.Data
         {
             writer.WriteStartElement("InitialMeshSettings");
             writer.WriteElementString("LambdaRefine", m_LambdaRefine.ToString());
-            // 1.5 is written with the current culture, so it can come out as "1,5".
-            writer.WriteElementString("MeshSizefactor", m_MeshSizefactor.ToString());
+            // 1.5 is written with the invariant culture, so it comes out as "1.5".
+            writer.WriteElementString("MeshSizefactor", m_MeshSizefactor.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("UseDefaultLambda", m_UseDefaultLambda.ToString());
             writer.WriteEndElement();
         }

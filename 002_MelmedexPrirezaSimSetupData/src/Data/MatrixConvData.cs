@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -58,9 +59,8 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("AllConstant", m_AllConstant.ToString());
             writer.WriteElementString("AllDiagConstant", m_AllDiagConstant.ToString());
             writer.WriteElementString("AllOffDiagConstant", m_AllOffDiagConstant.ToString());
-            // double.ToString() uses the current culture, so 0.01 can be written as "0,01" on some
-            // machines.
-            writer.WriteElementString("MagMinThreshold", m_MagMinThreshold.ToString());
+            // Written with the invariant culture, so 0.01 is "0.01" on every machine.
+            writer.WriteElementString("MagMinThreshold", m_MagMinThreshold.ToString(CultureInfo.InvariantCulture));
             // The list element is always written, even when it has no entries.
             writer.WriteStartElement("MatrixConvEntryList");
             foreach (var matrixConvEntry in m_MatrixConvEntryList)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -29,7 +30,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             m_QualityRefine = true; // Quality Refine automatically on For 2016.2
             m_UniformityRefine = false;
             m_MinAngle = "15";
-            // Double, so ToXML formats it with the current culture, unlike the text fields beside
+            // Double, so ToXML formats it with the invariant culture, unlike the text fields beside
             // it.
             m_MaxRatio = 2;
             m_LayerProjectThickness = "0";
@@ -106,9 +107,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("UniformityRefine", m_UniformityRefine.ToString());
             // WriteElementString with a null value writes an empty element.
             writer.WriteElementString("MinAngle", m_MinAngle);
-            // double.ToString uses the current culture, so the decimal separator depends on the
+            // Written with the invariant culture, so the decimal separator is a dot on every
             // machine.
-            writer.WriteElementString("MaxRatio", m_MaxRatio.ToString());
+            writer.WriteElementString("MaxRatio", m_MaxRatio.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("LayerProjectThickness", m_LayerProjectThickness);
             writer.WriteEndElement();
         }

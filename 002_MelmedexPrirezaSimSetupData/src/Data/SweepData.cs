@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -48,7 +49,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
         /// </summary>
         private string m_FrequencyString;     // Frequency sweep encoded into a string.
 		/// <summary>
-		/// Frequencies in Hz, kept as strings made by double.ToString.
+		/// Frequencies in Hz, kept as strings made by double.ToString with the invariant culture.
 		/// </summary>
 		private List<string> m_Frequencies;   // Frequency sweep values
         #endregion
@@ -580,12 +581,12 @@ namespace Melmedex.Prireza.SimSetupData.Data
             writer.WriteElementString("UseQ3DForDC", m_UseQ3DForDC.ToString());
             writer.WriteElementString("SaveFields", m_SaveFields.ToString());
             writer.WriteElementString("SaveRadFieldsOnly", m_SaveRadFieldsOnly.ToString());
-            // double.ToString uses the current culture, so these numbers depend on the machine's
-            // decimal separator.
-            writer.WriteElementString("RelativeSError", m_RelativeSError.ToString());
+            // Numbers are written with the invariant culture, so the decimal separator is a dot
+            // on every machine.
+            writer.WriteElementString("RelativeSError", m_RelativeSError.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("EnforceCausality", m_EnforceCausality.ToString());
             writer.WriteElementString("EnforcePassivity", m_EnforcePassivity.ToString());
-            writer.WriteElementString("PassivityTolerance", m_PassivityTolerance.ToString());
+            writer.WriteElementString("PassivityTolerance", m_PassivityTolerance.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("ComputeDCPoint", m_ComputeDCPoint.ToString());
             writer.WriteElementString("SIwaveWith3DDDM", m_SIwaveWith3DDDM.ToString());
             writer.WriteElementString("UseHFSSSolverRegions", m_UseHFSSSolverRegions.ToString());
@@ -649,7 +650,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             // pointing away from stop also adds nothing. Stop is included when it is hit exactly.
             while ((step_hz > 0 && freq <= stop_hz) || (step_hz < 0 && freq >= stop_hz))
             {
-                Frequencies.Add(freq.ToString());
+                Frequencies.Add(freq.ToString(CultureInfo.InvariantCulture));
                 freq = start_hz + n * step_hz;
                 n += 1;
             }
@@ -673,13 +674,13 @@ namespace Melmedex.Prireza.SimSetupData.Data
 
                 for (int i = 0; i < count; i++)
                 {
-                    Frequencies.Add(freq.ToString());
+                    Frequencies.Add(freq.ToString(CultureInfo.InvariantCulture));
                     freq = start_hz + (i + 1) * step_hz;
                 }
             }
             else
             {
-                Frequencies.Add(start_hz.ToString());
+                Frequencies.Add(start_hz.ToString(CultureInfo.InvariantCulture));
             }
 
             return Frequencies;
@@ -702,7 +703,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             // start value is returned.
             if ((fStart_Hz == 0 && fStop_Hz == 0) || (fStart_Hz > 0 && fStop_Hz < 0) || (fStart_Hz < 0 && fStop_Hz > 0))
             {
-                Frequencies.Add(fStart_Hz.ToString());
+                Frequencies.Add(fStart_Hz.ToString(CultureInfo.InvariantCulture));
                 return Frequencies;
             }
 
@@ -768,7 +769,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
 
 
                 double freq_hz = (double)fCalc_Hz;
-                Frequencies.Add(freq_hz.ToString());
+                Frequencies.Add(freq_hz.ToString(CultureInfo.InvariantCulture));
 
 
                 fLast = freq_hz;
@@ -778,7 +779,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             // Adds the exact stop value when the last generated value misses it by more than 1e-10
             // Hz.
             if (Math.Abs(fLast - fStop_Hz) > 1e-10)
-                Frequencies.Add(fStop_Hz.ToString());
+                Frequencies.Add(fStop_Hz.ToString(CultureInfo.InvariantCulture));
 
 
             return Frequencies;
@@ -809,9 +810,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
                         if (tokens.Length == 3)
                         {
                             double freq = GetFrequency(tokens[2]);
-                            if (freqSet.Add(freq.ToString()))
+                            if (freqSet.Add(freq.ToString(CultureInfo.InvariantCulture)))
                             {
-                                frequencies.Add(freq.ToString());
+                                frequencies.Add(freq.ToString(CultureInfo.InvariantCulture));
                             }
                         }
                     }
@@ -889,7 +890,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             foreach (string str in frequencyStrings)
             {
                 double freqVal;
-                double.TryParse(str, out freqVal);
+                double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out freqVal);
                 frequencyDouble.Add(freqVal);
             }
             bool equalSpaced = false;
@@ -920,7 +921,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             string tFrequencyString = "";
             if (equalSpaced)
             {
-                tFrequencyString = "Linear Step: " + frequencyStrings[0] + " to " + frequencyStrings[frequencyStrings.Count -1] + ", step=" + (frequencyDouble[1] - frequencyDouble[0]).ToString();
+                tFrequencyString = "Linear Step: " + frequencyStrings[0] + " to " + frequencyStrings[frequencyStrings.Count -1] + ", step=" + (frequencyDouble[1] - frequencyDouble[0]).ToString(CultureInfo.InvariantCulture);
             }
             else if (frequencyStrings.Count > 0)
             {
@@ -971,9 +972,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
                 frequencyFactor = 1;
             }
             double frequency;
-            // Parsing uses the current culture, matching the double.ToString output stored in the
+            // Parsing uses the invariant culture, matching the double.ToString output stored in the
             // lists.
-            double.TryParse(frequencyString, out frequency);
+            double.TryParse(frequencyString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out frequency);
             return (frequency * frequencyFactor);
         }
 
@@ -1019,9 +1020,9 @@ namespace Melmedex.Prireza.SimSetupData.Data
                 }
             }
             double currentFreq;
-            double.TryParse(deffreqString, out currentFreq);
+            double.TryParse(deffreqString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out currentFreq);
             currentFreq = currentFreq / freqFactor;
-            return (currentFreq.ToString() + retFreq);
+            return (currentFreq.ToString(CultureInfo.InvariantCulture) + retFreq);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data
@@ -104,7 +105,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
 			writer.WriteStartElement("ViaSettings");
 			writer.WriteElementString("ViaStyle", m_ViaStyle.ToString());
 			writer.WriteElementString("ViaNumSides", m_ViaNumSides.ToString());
-			writer.WriteElementString("ViaDensity", m_ViaDensity.ToString());
+			writer.WriteElementString("ViaDensity", m_ViaDensity.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("ViaMaterial", m_ViaMaterial);
 			writer.WriteEndElement();
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Melmedex.Prireza.SimSetupData.Data;
 using Melmedex.Prireza.SimSetupData.Data.SIwave;
@@ -1274,9 +1275,9 @@ namespace Melmedex.Prireza.SimSetupData.Util
 
 						// ComputeResourcePercentage follows the same pattern. Text that is present
 						// but not a number gives 0 after TryParse.
-						tmp = XMLNodeToString(node, "ComputeResourcePercentage", cfg.ComputeResourcePercentage.ToString());
+						tmp = XMLNodeToString(node, "ComputeResourcePercentage", cfg.ComputeResourcePercentage.ToString(CultureInfo.InvariantCulture));
 						double dv = 100;
-						double.TryParse(tmp, out dv);
+						double.TryParse(tmp, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dv);
 						cfg.ComputeResourcePercentage = dv;
 
 						parallelHFSSRegionsSimCfg.Add(cfg);
@@ -1586,7 +1587,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				{
 					optionValue = new Nexxim.IntOptionValue(name, i);
 				}
-					else if (Double.TryParse(value, out d))
+					else if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
 				{
 					optionValue = new Nexxim.RealOptionValue(name, d);
 				}
@@ -1651,10 +1652,9 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				System.Xml.XmlNode subnode = inputNode.SelectSingleNode(dataName);
 				if (subnode != null)
 				{
-					// Present text that does not parse gives 0.0. Parsing uses the current
-					// culture, so a decimal comma or point is read the way the machine's culture
-					// expects.
-					Double.TryParse(subnode.InnerText, out val);
+					// Present text that does not parse gives 0.0. Parsing uses the invariant
+					// culture, so a decimal point is read the same on every machine.
+					Double.TryParse(subnode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val);
 				}
 				return val;
 			}

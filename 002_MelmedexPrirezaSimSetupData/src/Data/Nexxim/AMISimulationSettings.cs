@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
@@ -137,7 +138,7 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
 			writer.WriteElementString("TimeStep", m_TimeStep);
 			writer.WriteElementString("RevToLegacy", m_RevToLegacy.ToString());
 			writer.WriteElementString("SamplesPerBit", m_SamplesPerBit.ToString());
-			writer.WriteElementString("DataBlockSize", m_DataBlockSize.ToString());
+			writer.WriteElementString("DataBlockSize", m_DataBlockSize.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("AdditionalOptions", m_AdditionalOptions);
 			writer.WriteElementString("BaseOptionName", m_OptionName);
 			writer.WriteEndElement();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
@@ -235,9 +236,9 @@ namespace Melmedex.Prireza.SimSetupData.Data.Nexxim
 			writer.WriteElementString("EnableTransientNoise", m_EnableTransientNoise.ToString());
 			writer.WriteElementString("NoiseFmax", m_NoiseFmax);
 			writer.WriteElementString("NoiseFmin", m_NoiseFmin);
-			// Written with current-culture ToString, so a NoiseScale of 1.0 comes out as "1".
-			writer.WriteElementString("NoiseTmin", m_NoiseTmin.ToString());
-			writer.WriteElementString("NoiseScale", m_NoiseScale.ToString());
+			// Written with invariant-culture ToString, so a NoiseScale of 1.0 comes out as "1".
+			writer.WriteElementString("NoiseTmin", m_NoiseTmin.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("NoiseScale", m_NoiseScale.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("NoiseSeed", m_NoiseSeed.ToString());
 			writer.WriteElementString("EnableMultipleRuns", m_EnableMultipleRuns.ToString());
 			writer.WriteElementString("MultipleRuns", m_MultipleRuns.ToString());

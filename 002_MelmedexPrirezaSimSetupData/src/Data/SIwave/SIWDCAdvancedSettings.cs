@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace Melmedex.Prireza.SimSetupData.Data.SIwave
@@ -235,10 +236,10 @@ namespace Melmedex.Prireza.SimSetupData.Data.SIwave
 			writer.WriteElementString("PerformAdaptiveRefinement", m_PerformAdaptiveRefinement.ToString());
 			writer.WriteElementString("MaxNumPasses", m_MaxNumPasses.ToString());
 			writer.WriteElementString("MinNumPasses", m_MinNumPasses.ToString());
-			// Doubles go through ToString with the current culture, so the decimal separator in
-			// the output follows that culture.
-			writer.WriteElementString("PercentLocalRefinement", m_PercentLocalRefinement.ToString());
-			writer.WriteElementString("EnergyError", m_EnergyError.ToString());
+			// Doubles go through ToString with the invariant culture, so the decimal separator in
+			// the output is a dot.
+			writer.WriteElementString("PercentLocalRefinement", m_PercentLocalRefinement.ToString(CultureInfo.InvariantCulture));
+			writer.WriteElementString("EnergyError", m_EnergyError.ToString(CultureInfo.InvariantCulture));
 			writer.WriteElementString("MeshBws", m_MeshBws.ToString());
 			writer.WriteElementString("RefineBws", m_RefineBws.ToString());
 			writer.WriteElementString("MeshVias", m_MeshVias.ToString());
