@@ -123,11 +123,16 @@ namespace Melmedex.Prireza.Edb
 
         #region Shared Methods
         /// <summary>
+        /// The text as UTF-8 bytes with the terminating zero that the native side reads up to, as
+        /// it gets no length. A null text throws ArgumentNullException from GetBytes.
+        /// </summary>
+        internal static byte[] NullTerminatedUtf8(string text) { return Encoding.UTF8.GetBytes(text).Concat(new byte[] { 0 }).ToArray(); }
+        /// <summary>
         /// Every path is passed to the native side as UTF-8 bytes. A null path throws
         /// ArgumentNullException from GetBytes before any native call is made.
         /// </summary>
-        public static Database Open(string edbpath, bool ro) { return EDBExceptionThrowingClass.HandleErrors<Database>(new Database(EDB_Open(Encoding.UTF8.GetBytes(edbpath), ro))); }
-        public static Database Create(string edbpath) { return EDBExceptionThrowingClass.HandleErrors<Database>(new Database(EDB_New(Encoding.UTF8.GetBytes(edbpath)))); }
+        public static Database Open(string edbpath, bool ro) { return EDBExceptionThrowingClass.HandleErrors<Database>(new Database(EDB_Open(NullTerminatedUtf8(edbpath), ro))); }
+        public static Database Create(string edbpath) { return EDBExceptionThrowingClass.HandleErrors<Database>(new Database(EDB_New(NullTerminatedUtf8(edbpath)))); }
         public static Database FindById(int id) { return EDBExceptionThrowingClass.HandleErrors<Database>(new Database(EDB_Find(id))); }
         /// <summary>
         /// The unsigned handle is reinterpreted as long bit for bit, so values above long.MaxValue
@@ -147,21 +152,21 @@ namespace Melmedex.Prireza.Edb
             // The native unlock returns nothing, so the error check is done against a dummy value.
             EDBExceptionThrowingClass.HandleErrors(true);
         }
-        public static bool Delete(string edbpath) { return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_Delete(Encoding.UTF8.GetBytes(edbpath))); }
+        public static bool Delete(string edbpath) { return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_Delete(NullTerminatedUtf8(edbpath))); }
         #endregion
 
         #region Methods
         public bool Save() { return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_Save(EDBHandle)); }
         /// <summary>
-        /// The default empty version is sent as a zero-length byte array.
+        /// The default empty version is sent as an empty string.
         /// </summary>
-        public bool SaveAs(string newdbLoc, string version = "") { return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_SaveAs(EDBHandle, Encoding.UTF8.GetBytes(newdbLoc), Encoding.UTF8.GetBytes(version))); }
+        public bool SaveAs(string newdbLoc, string version = "") { return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_SaveAs(EDBHandle, NullTerminatedUtf8(newdbLoc), NullTerminatedUtf8(version))); }
         public static string GetVersionByRelease(string releaseName)
         {
             var capturer = new NonNullReturnValueCapturer();
             // The capturer is filled by the native callback. HandleErrors then checks the native
             // error state before the string is returned.
-            EDB_GetVersionByRelease(Encoding.UTF8.GetBytes(releaseName), capturer.UTF8StringSetter());
+            EDB_GetVersionByRelease(NullTerminatedUtf8(releaseName), capturer.UTF8StringSetter());
             return EDBExceptionThrowingClass.HandleErrors<string>(capturer.StringReturnValue);
         }
         public bool Close()
@@ -351,7 +356,7 @@ namespace Melmedex.Prireza.Edb
 
         public bool SetProductProperty(ProductId productId, int attributeId, string property)
         {
-            return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_SetProductProperty(EDBHandle, productId, attributeId, Encoding.UTF8.GetBytes(property)));
+            return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_SetProductProperty(EDBHandle, productId, attributeId, NullTerminatedUtf8(property)));
         }
 
         public IEnumerable<int> GetProductPropertyIds(ProductId productId)
@@ -378,7 +383,7 @@ namespace Melmedex.Prireza.Edb
 
         public bool ImportMaterialFromControlFile(string controlFile, string schemaPath, bool append = true)
         {
-            return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_ImportMaterialFromControlFile(EDBHandle, Encoding.UTF8.GetBytes(controlFile), Encoding.UTF8.GetBytes(schemaPath), append));
+            return EDBExceptionThrowingClass.HandleErrors<bool>(EDB_ImportMaterialFromControlFile(EDBHandle, NullTerminatedUtf8(controlFile), NullTerminatedUtf8(schemaPath), append));
         }
 
         public void GetVersion(out int major, out int minor)
@@ -445,7 +450,7 @@ namespace Melmedex.Prireza.Edb
         public bool SetSource(string src)
         {
             // The native result is discarded. This method reports true unless HandleErrors throws.
-            EDB_SetSource(EDBHandle, Encoding.UTF8.GetBytes(src));
+            EDB_SetSource(EDBHandle, NullTerminatedUtf8(src));
             return EDBExceptionThrowingClass.HandleErrors(true);
         }
         public string GetSourceVersion()
@@ -457,7 +462,7 @@ namespace Melmedex.Prireza.Edb
         public bool SetSourceVersion(string srcVer)
         {
             // As with SetSource, the returned true reflects only that no error was raised.
-            EDB_SetSourceVersion(EDBHandle, Encoding.UTF8.GetBytes(srcVer));
+            EDB_SetSourceVersion(EDBHandle, NullTerminatedUtf8(srcVer));
             return EDBExceptionThrowingClass.HandleErrors(true);
         }
 

@@ -29,11 +29,11 @@ namespace Melmedex.Prireza.Edb
         public static EDBModel CreateLayoutComponent(Layout owningLayout, string aedbcompPath)
         {
             // The path is passed as UTF-8 bytes, so non-ASCII characters survive. The native call
-            // gets no length, so a terminating zero is appended before encoding.
+            // gets no length, so a terminating zero is appended to the bytes.
             // The layout is dereferenced, so a null layout throws before any native call.
             return EDBExceptionThrowingClass.HandleErrors(
                     new EDBModel(EDBEdbModel_CreateLayoutComponent(
-                        owningLayout.EDBHandle, Encoding.UTF8.GetBytes(aedbcompPath + "\0"))));
+                        owningLayout.EDBHandle, Database.NullTerminatedUtf8(aedbcompPath))));
         }
 
         /// <summary>
