@@ -288,6 +288,11 @@ namespace Melmedex.Prireza.Tests
             Assert.True(new Value("1mm").IsEqual(0.001));
             Assert.Equal(new[] { 1.5, 2.0 }, Value.ToDoubleArray(Value.FromDoubleArray(new[] { 1.5, 2.0 })));
             Assert.Throws<EDBErrorException>(() => new Value("nosuchvar*2").ToDouble());
+            using (new CommaDecimalCulture())
+            {
+                Assert.Equal(1.5, ((Value)"1.5").ToDouble());
+                Assert.True(new Value("1mm").IsEqual(0.001));
+            }
         }
 
         [Fact]

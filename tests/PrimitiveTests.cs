@@ -146,7 +146,7 @@ namespace Melmedex.Prireza.Tests
             Primitive hole = Assert.Single(poly.Voids);
             Assert.IsType<Polygon>(hole);
             Assert.True(hole.IsVoid() && !poly.IsVoid());
-            Assert.Equal(poly.EDBHandle, hole.GetOwner().EDBHandle);
+            Assert.Equal(poly.EDBHandle, Assert.IsType<Polygon>(hole.GetOwner()).EDBHandle);
             Assert.Equal(4, ((Polygon)hole).GetPolygonData().Area(), 9);
             Assert.True(poly.SetPolygonData(new PolygonData(0, 0, 3, 3)));
             Assert.Equal(9, poly.GetPolygonData().Area(), 9);
@@ -204,10 +204,10 @@ namespace Melmedex.Prireza.Tests
 
             string material = null;
             bool solveInside = true;
-            r.GetHfssProp(ref material, ref solveInside);
+            Assert.False(r.GetHfssProp(ref material, ref solveInside));
             Assert.Equal(("", false), (material, solveInside));
             Assert.True(r.SetHfssProp("pec", true));
-            r.GetHfssProp(ref material, ref solveInside);
+            Assert.True(r.GetHfssProp(ref material, ref solveInside));
             Assert.Equal(("pec", true), (material, solveInside));
             Assert.True(r.RemoveHfssProp());
             r.GetHfssProp(ref material, ref solveInside);

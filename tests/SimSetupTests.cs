@@ -58,6 +58,36 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(sweep.Frequencies, SweepData.SetFrequencies(sweep.FrequencyString));
         }
 
+        [Fact]
+        public void SetupXmlWrittenUnderACommaCultureHoldsDotDecimalsAndReadsBack()
+        {
+            var info = new SimSetupInfo<HFSSSimulationSettings> { Name = "h" };
+            info.SimulationSettings.InitialMeshSettings.MeshSizefactor = 2.5;
+            var sweep = new SweepData("s") { FrequencyString = "Linear Step: 0.5GHz to 1GHz, step=0.25GHz" };
+            var back = new SimSetupInfo<HFSSSimulationSettings>();
+            using (new CommaDecimalCulture())
+            {
+                sweep.Frequencies = SweepData.SetFrequencies(sweep.FrequencyString);
+                info.SweepDataList.Add(sweep);
+                string xml = info.ToXML();
+                Assert.Contains("<MeshSizefactor>2.5</MeshSizefactor>", xml);
+                SSXmlUtil.GetSetupInfoFromXml(xml, back);
+            }
+            Assert.Equal(2.5, back.SimulationSettings.InitialMeshSettings.MeshSizefactor);
+            Assert.Equal(new[] { "500000000", "750000000", "1000000000" }, Assert.Single(back.SweepDataList).Frequencies);
+        }
+
+        [Fact]
+        public void PemMultiFrequencyPointIsApartFromTheBroadbandEnd()
+        {
+            AdaptiveSettings a = new PEMSimulationSettings().AdaptiveSettings;
+            a.AdaptType = AdaptiveSettings.TAdaptType.kMultiFrequencies;
+            Assert.Equal("10e9", Assert.Single(a.AdaptiveFrequencyDataList).AdaptiveFrequency);
+            a.AdaptiveFrequencyDataList[0].AdaptiveFrequency = "7e9";
+            a.AdaptType = AdaptiveSettings.TAdaptType.kBroadband;
+            Assert.Equal(new[] { "5e9", "10e9" }, a.AdaptiveFrequencyDataList.Select(f => f.AdaptiveFrequency));
+        }
+
         // ---- the cases ----
 
         abstract class Case

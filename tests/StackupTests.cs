@@ -148,6 +148,7 @@ namespace Melmedex.Prireza.Tests
             Assert.Equal(Tuple.Create(0x99u, 0x66u, 0x33u), got.GetColor());
             Assert.True(got.GetProductProperty(ProductId.Designer, 3, out string p3));
             Assert.Equal("p3", p3);
+            Assert.Throws<ReadOnlyModificationAttemptException>(() => got.SetProductProperty(ProductId.Designer, 3, "changed"));
             Assert.Equal((60 * um, "h*2"), (got.GetThickness(), got.GetThicknessValue().ToString()));
             Assert.Equal(60 * um, got.GetThicknessValue().ToDouble(), 12);
             Assert.Equal((LayerType.SignalLayer, 30 * um, "h"), (got.GetLayerType(), got.GetLowerElevation(), got.GetLowerElevationValue().ToString()));

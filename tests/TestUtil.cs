@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Melmedex.Prireza.Edb;
 using Melmedex.Prireza.Edb.Cell;
@@ -30,5 +31,15 @@ namespace Melmedex.Prireza.Tests
                 Db.Close();
             Database.Delete(Folder);
         }
+    }
+
+    /// <summary>Runs the code inside under a culture whose decimal separator is a comma; restores the culture on Dispose.</summary>
+    public sealed class CommaDecimalCulture : IDisposable
+    {
+        readonly CultureInfo m_Saved = CultureInfo.CurrentCulture;
+
+        public CommaDecimalCulture() => CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+
+        public void Dispose() => CultureInfo.CurrentCulture = m_Saved;
     }
 }
