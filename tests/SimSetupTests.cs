@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Melmedex.Prireza.Tests
 {
-    /// <summary>Simulation setups of every kind through XML (SSXmlUtil and the wrappers of 001) and block text.</summary>
+    /// <summary>Simulation setups of every kind through XML (SSXmlUtil and the wrappers of Melmedex.Prireza.Edb) and block text.</summary>
     public class SimSetupTests
     {
         public static IEnumerable<object[]> Kinds() =>
@@ -133,7 +133,7 @@ namespace Melmedex.Prireza.Tests
                 Assert.Equal(xml, m_Info.ToXML());
 
                 if (m_Wrap == null)
-                    return;  // 001 has no wrapper for this kind
+                    return;  // Melmedex.Prireza.Edb has no wrapper for this kind
                 SimulationSetup setup = m_Wrap(m_Info);
                 Assert.False(setup.IsNull());
                 Assert.Equal(m_Info.Name, setup.GetName());
