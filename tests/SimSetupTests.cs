@@ -17,11 +17,11 @@ namespace Melmedex.Prireza.Tests
         public static IEnumerable<object[]> Kinds() =>
             Enum.GetValues<TSimSetupType>().Where(k => k != TSimSetupType.kNumSetupTypes).Select(k => new object[] { k });
 
-        // Job A: a named setup with non-default settings (and sweeps where the kind reads them) comes back whole.
+        // A named setup with non-default settings (and sweeps where the kind reads them) comes back whole.
         [Theory, MemberData(nameof(Kinds))]
         public void SetupOfEachKindComesBackFromXml(TSimSetupType kind) => Make(kind).XmlRoundTrip(kind);
 
-        // Job B: the block text holds each value that was set, once; the wrapper writes the same text.
+        // The block text holds each value that was set, once; the wrapper writes the same text.
         [Theory, MemberData(nameof(Kinds))]
         public void BlockTextHoldsWhatWasSet(TSimSetupType kind) => Make(kind).BlockText(kind);
 

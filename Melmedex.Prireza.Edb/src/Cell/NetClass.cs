@@ -98,7 +98,7 @@ namespace Melmedex.Prireza.Edb.Cell
             // the native call is ignored, and the captured value alone goes to HandleErrors.
             NonNullReturnValueCapturer name_cap = new NonNullReturnValueCapturer();
             EDBNetClass_GetName(EDBHandle, name_cap.AsciiStringSetter());
-            return ((string)name_cap.StringReturnValue).HandleErrors();
+            return name_cap.StringReturnValue.HandleErrors();
         }
 
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]
@@ -129,7 +129,7 @@ namespace Melmedex.Prireza.Edb.Cell
             // success flag.
             NonNullReturnValueCapturer desc_cap = new NonNullReturnValueCapturer();
             EDBNetClass_GetDescription(EDBHandle, desc_cap.AsciiStringSetter());
-            return ((string)desc_cap.StringReturnValue).HandleErrors();
+            return desc_cap.StringReturnValue.HandleErrors();
         }
 
         [DllImport("EDBCWrapper", CallingConvention = CallingConvention.Cdecl)]

@@ -747,13 +747,13 @@ namespace Melmedex.Prireza.SimSetupData.Data
                     double numer = -1.0 * n;
                     double arg = numer / ((double)samples);
                     double fact = Math.Pow(logDec, arg);
-                    fCalc_Hz = (double)fStart_Hz * fact;
+                    fCalc_Hz = fStart_Hz * fact;
                 }
                 else
                 {
                     double arg = ((double)n) / ((double)samples);
                     double fact = Math.Pow(logDec, arg);
-                    fCalc_Hz = (double)fStart_Hz * fact;
+                    fCalc_Hz = fStart_Hz * fact;
                 }
 
                 // Stops at the first value past the stop value, so the end of the range is never
