@@ -197,9 +197,9 @@ namespace Melmedex.Prireza.Edb.Cell
             // The native color packs red in the low byte, then green, then blue. For example,
             // 0x00336699 gives r = 0x99, g = 0x66, b = 0x33, and the top byte is ignored.
             var unpackedColor = EDBLayer_GetColor(EDBHandle);
-            var r = (UInt32)(unpackedColor & 0x000000ff);
-            var g = (UInt32)((unpackedColor & 0x0000ff00) >> 8);
-            var b = (UInt32)((unpackedColor & 0x00ff0000) >> 16);
+            var r = unpackedColor & 0x000000ff;
+            var g = (unpackedColor & 0x0000ff00) >> 8;
+            var b = (unpackedColor & 0x00ff0000) >> 16;
             return EDBExceptionThrowingClass.HandleErrors(new Tuple<UInt32, UInt32, UInt32>(r, g, b));
         }
         public bool SetColor(byte r, byte g, byte b)

@@ -388,7 +388,7 @@ namespace Melmedex.Prireza.Edb.Cell
 				// NonStackupLayerSet sets bits 3 through 18 of the filter, one per LayerType value
 				// cast from the loop index, so the filter holds 16 bits; it does not cover the
 				// three stackup kinds listed in the other branches.
-				for (int i = 3; i < 19; ++i)
+				for (int i = (int)LayerType.AirlinesLayer; i < (int)LayerType.LayerTypesCount; ++i)
 				{
 					layerTypes.Add((LayerType)i);
 				}

@@ -350,7 +350,7 @@ namespace Melmedex.Prireza.Edb.Geometry
 
                 var pt = GetPoint(i);
                 // Wraps to point 0 only for the closing segment of a closed polygon.
-                uint next_index = (uint)((i < count - 1) ? i + 1 : 0);
+                uint next_index = (i < count - 1) ? i + 1 : 0;
                 ++i;
 
                 var next_pt = GetPoint(next_index);
@@ -360,7 +360,7 @@ namespace Melmedex.Prireza.Edb.Geometry
                 if (next_pt.IsArc())
                 {
                     height = (double)next_pt.GetArcHeight();
-                    next_index = (uint)((next_index < count - 1) ? next_index + 1 : 0);
+                    next_index = (next_index < count - 1) ? next_index + 1 : 0;
                     ++i;
                     next_pt = GetPoint(next_index);
                 }

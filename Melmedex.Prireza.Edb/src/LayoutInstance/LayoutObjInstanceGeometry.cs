@@ -53,9 +53,9 @@ namespace Melmedex.Prireza.Edb.LayoutInstance
             // The native color is packed with red in the lowest byte; for 0x00336699 this gives
             // red 0x99, green 0x66, blue 0x33. The top byte is ignored.
             uint c = LayoutObjInstanceGeometry.EDBLayoutObjInstanceGeometry_GetColor(this.mLayoutObjInstanceHandle, this.EDBHandle, this.mLayerHandle);
-            uint red = (uint)(c & 0x000000FF) >> 0;
-            uint green = (uint)(c & 0x0000FF00) >> 8;
-            uint blue = (uint)(c & 0x00FF0000) >> 16;
+            uint red = (c & 0x000000FF) >> 0;
+            uint green = (c & 0x0000FF00) >> 8;
+            uint blue = (c & 0x00FF0000) >> 16;
             return EDBExceptionThrowingClass.HandleErrors(new Tuple<uint, uint, uint>(red, green, blue));
         }
 
