@@ -367,23 +367,23 @@ namespace Melmedex.Prireza.Edb
         public bool GetRotation(out Point3DData axisFr, out Point3DData axisTo, out double angle)
         {
             // Three-element buffers that the native call fills with the axis start and end points.
-            var inartry = new double[3];
-            var outArray = new double[3];
+            var axisFrArray = new double[3];
+            var axisToArray = new double[3];
 
             // Out parameters are zeroed first, so on failure the caller sees both axis points at
             // (0,0,0) and an angle of 0, together with a false return.
             axisFr = new Point3DData(0, 0, 0);
             axisTo = new Point3DData(0, 0, 0);
             angle = 0;
-            if (EDBExceptionThrowingClass.HandleErrors(EDBMcadModel_GetRotation(EDBHandle, inartry, outArray, out angle)))
+            if (EDBExceptionThrowingClass.HandleErrors(EDBMcadModel_GetRotation(EDBHandle, axisFrArray, axisToArray, out angle)))
             {
-                axisFr.X = inartry[0];
-                axisFr.Y = inartry[1];
-                axisFr.Z = inartry[2];
+                axisFr.X = axisFrArray[0];
+                axisFr.Y = axisFrArray[1];
+                axisFr.Z = axisFrArray[2];
 
-                axisTo.X = outArray[0];
-                axisTo.Y = outArray[1];
-                axisTo.Z = outArray[2];
+                axisTo.X = axisToArray[0];
+                axisTo.Y = axisToArray[1];
+                axisTo.Z = axisToArray[2];
                 return true;
             }
 

@@ -390,11 +390,11 @@ namespace Melmedex.Prireza.Edb.Cell
             bool dielExtSizePer = true;
             bool useUserDiel = true;
             bool truncAtGnd = true;
-            double abHEXtSize = 0;
+            double abHExtSize = 0;
             bool abHExtSizePer = true;
             double abZPExtSize = 0;
             bool abZPExtSizePer = true;
-            double abZN = 0;
+            double abZNExtSize = 0;
             bool abZNExtSizePer = true;
             bool syncAbz = true;
             bool useVerticalExpansion = false;
@@ -406,8 +406,8 @@ namespace Melmedex.Prireza.Edb.Cell
 
             if (EDBCell_GetHfssExtentInfo(EDBHandle, ref useOpenRegion, ref extentType, ref openRegionType, ref basePolygon, 
                 ref dielExtentType, ref dielBasePoly, ref dielExtSize, ref dielExtSizePer, ref useUserDiel,
-                ref truncAtGnd, ref abHEXtSize, ref abHExtSizePer, ref abZPExtSize, ref abZPExtSizePer,
-                ref abZN, ref abZNExtSizePer, ref syncAbz, ref useVerticalExpansion, ref pmlVis, ref opFreq, ref radLevel))
+                ref truncAtGnd, ref abHExtSize, ref abHExtSizePer, ref abZPExtSize, ref abZPExtSizePer,
+                ref abZNExtSize, ref abZNExtSizePer, ref syncAbz, ref useVerticalExpansion, ref pmlVis, ref opFreq, ref radLevel))
             {
                 info.UseOpenRegion = useOpenRegion;
                 info.ExtentType = extentType;
@@ -423,9 +423,9 @@ namespace Melmedex.Prireza.Edb.Cell
                 info.DielectricExtentSize = new Tuple<double, bool>(dielExtSize, dielExtSizePer);
                 info.HonorUserDielectric = useUserDiel;
                 info.TruncateAirBoxAtGround = truncAtGnd;
-                info.AirBoxHorizontalExtent = new Tuple<double, bool>(abHEXtSize, abHExtSizePer);
+                info.AirBoxHorizontalExtent = new Tuple<double, bool>(abHExtSize, abHExtSizePer);
                 info.AirBoxPositiveVerticalExtent = new Tuple<double, bool>(abZPExtSize, abZPExtSizePer);
-                info.AirBoxNegativeVerticalExtent = new Tuple<double, bool>(abZN, abZNExtSizePer);
+                info.AirBoxNegativeVerticalExtent = new Tuple<double, bool>(abZNExtSize, abZNExtSizePer);
                 info.SyncAirBoxVerticalExtent = syncAbz;
                 info.IsPMLVisible = pmlVis;
                 // The operating frequency comes back as a native value handle, while the radiation

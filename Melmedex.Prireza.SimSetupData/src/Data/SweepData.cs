@@ -722,15 +722,15 @@ namespace Melmedex.Prireza.SimSetupData.Data
 
             // With base 10 this is 12, so a zero end is replaced by the other end times 1e-12.
             double temp = 12.0 / Math.Log10(logDec);
-            int maxSexExp = (int)(Math.Floor(temp));
+            int maxExp = (int)(Math.Floor(temp));
 
             //Lower Frequency is zero
             if (fStart_Hz == 0)
-                fStart_Hz = fStop_Hz * Math.Pow(10, -1 * maxSexExp);
+                fStart_Hz = fStop_Hz * Math.Pow(10, -1 * maxExp);
 
             //Higher Frequency is zero
             if (fStop_Hz == 0)
-                fStop_Hz = fStart_Hz * Math.Pow(10, -1 * maxSexExp);
+                fStop_Hz = fStart_Hz * Math.Pow(10, -1 * maxExp);
 
 
             int n = 0;
@@ -768,7 +768,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
                     break;
 
 
-                double freq_hz = (double)fCalc_Hz;
+                double freq_hz = fCalc_Hz;
                 Frequencies.Add(freq_hz.ToString(CultureInfo.InvariantCulture));
 
 
@@ -991,29 +991,29 @@ namespace Melmedex.Prireza.SimSetupData.Data
             // suffix is appended.
             if (tokens.Length > 3)
             {
-                string findex = tokens[2];
-                findex = findex.Trim();
-                if (findex.EndsWith("KHz"))
+                string startToken = tokens[2];
+                startToken = startToken.Trim();
+                if (startToken.EndsWith("KHz"))
                 {
                     retFreq = "KHz";
                     freqFactor = 1e+3;
                 }
-                else if (findex.EndsWith("MHz"))
+                else if (startToken.EndsWith("MHz"))
                 {
                     retFreq = "MHz";
                     freqFactor = 1e+6;
                 }
-                else if (findex.EndsWith("GHz"))
+                else if (startToken.EndsWith("GHz"))
                 {
                     retFreq = "GHz";
                     freqFactor = 1e+9;
                 }
-                else if (findex.EndsWith("THz"))
+                else if (startToken.EndsWith("THz"))
                 {
                     retFreq = "THz";
                     freqFactor = 1e+12;
                 }
-                else if (findex.EndsWith("Hz"))
+                else if (startToken.EndsWith("Hz"))
                 {
                     retFreq = "Hz";
                     freqFactor = 1;

@@ -43,9 +43,9 @@ namespace Melmedex.Prireza.Edb.Cell.Hierarchy
 
 		public double GetThickness()
 		{
-			double num = 0.0;
-			Structure3D.EDBStructure3D_GetThickness(this.EDBHandle, ref num);
-			return EDBExceptionThrowingClass.HandleErrors<double>(num);
+			double thickness = 0.0;
+			Structure3D.EDBStructure3D_GetThickness(this.EDBHandle, ref thickness);
+			return EDBExceptionThrowingClass.HandleErrors<double>(thickness);
 		}
 
 		public Value GetThicknessValue()

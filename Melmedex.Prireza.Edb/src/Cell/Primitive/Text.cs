@@ -53,9 +53,9 @@ namespace Melmedex.Prireza.Edb.Cell.Primitive
         {
             // Creation and data setting are separate native calls; the SetTextData result is not
             // checked before returning.
-            Text circ = new Text(EDBText_Create(layout.EDBHandle, layerName));
-            circ.SetTextData(x, y, textString);
-            return circ.HandleErrors();
+            Text text = new Text(EDBText_Create(layout.EDBHandle, layerName));
+            text.SetTextData(x, y, textString);
+            return text.HandleErrors();
         }
 
         #endregion
