@@ -57,7 +57,7 @@ namespace Melmedex.Prireza.Edb.Cell
                 double val = 0.0;
                 // Parsing uses the invariant culture, so a native "1.5" parses the same whatever
                 // the current decimal separator is.
-                if (double.TryParse(rvc.StringReturnValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val)) { propertyValue = val; return EDBExceptionThrowingClass.HandleErrors(true); }
+                if (double.TryParse(rvc.StringReturnValue, CultureInfo.InvariantCulture, out val)) { propertyValue = val; return EDBExceptionThrowingClass.HandleErrors(true); }
             }
             return EDBExceptionThrowingClass.HandleErrors(false);
         }

@@ -122,7 +122,7 @@ namespace Melmedex.Prireza.Edb.Utility
         public static implicit operator Value(string str)
         {
             double number = 0;
-            if (double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
+            if (double.TryParse(str, CultureInfo.InvariantCulture, out number))
             {
                 return EDBExceptionThrowingClass.HandleErrors(new Value(number));
             }
@@ -158,7 +158,7 @@ namespace Melmedex.Prireza.Edb.Utility
             if (EDBHandle == IntPtr.Zero)
             {
                 double number = 0;
-                double.TryParse(stringValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number);
+                double.TryParse(stringValue, CultureInfo.InvariantCulture, out number);
                 return EDBExceptionThrowingClass.HandleErrors(number);
             }
 

@@ -890,7 +890,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             foreach (string str in frequencyStrings)
             {
                 double freqVal;
-                double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out freqVal);
+                double.TryParse(str, CultureInfo.InvariantCulture, out freqVal);
                 frequencyDouble.Add(freqVal);
             }
             bool equalSpaced = false;
@@ -974,7 +974,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             double frequency;
             // Parsing uses the invariant culture, matching the double.ToString output stored in the
             // lists.
-            double.TryParse(frequencyString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out frequency);
+            double.TryParse(frequencyString, CultureInfo.InvariantCulture, out frequency);
             return (frequency * frequencyFactor);
         }
 
@@ -1020,7 +1020,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
                 }
             }
             double currentFreq;
-            double.TryParse(deffreqString, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out currentFreq);
+            double.TryParse(deffreqString, CultureInfo.InvariantCulture, out currentFreq);
             currentFreq = currentFreq / freqFactor;
             return (currentFreq.ToString(CultureInfo.InvariantCulture) + retFreq);
         }

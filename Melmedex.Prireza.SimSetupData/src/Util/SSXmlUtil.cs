@@ -1277,7 +1277,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 						// but not a number gives 0 after TryParse.
 						tmp = XMLNodeToString(node, "ComputeResourcePercentage", cfg.ComputeResourcePercentage.ToString(CultureInfo.InvariantCulture));
 						double dv = 100;
-						double.TryParse(tmp, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dv);
+						double.TryParse(tmp, CultureInfo.InvariantCulture, out dv);
 						cfg.ComputeResourcePercentage = dv;
 
 						parallelHFSSRegionsSimCfg.Add(cfg);
@@ -1587,7 +1587,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				{
 					optionValue = new Nexxim.IntOptionValue(name, i);
 				}
-					else if (Double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
+					else if (Double.TryParse(value, CultureInfo.InvariantCulture, out d))
 				{
 					optionValue = new Nexxim.RealOptionValue(name, d);
 				}
@@ -1654,7 +1654,7 @@ namespace Melmedex.Prireza.SimSetupData.Util
 				{
 					// Present text that does not parse gives 0.0. Parsing uses the invariant
 					// culture, so a decimal point is read the same on every machine.
-					Double.TryParse(subnode.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val);
+					Double.TryParse(subnode.InnerText, CultureInfo.InvariantCulture, out val);
 				}
 				return val;
 			}
