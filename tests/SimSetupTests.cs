@@ -59,6 +59,15 @@ namespace Melmedex.Prireza.Tests
         }
 
         [Fact]
+        public void DefaultFrequencyDataIsThatOfANewSweep()
+        {
+            SweepData.GetDefaultFrequencyData(out string frequencyString, out List<string> frequencies);
+            var sweep = new SweepData();
+            Assert.Equal(sweep.FrequencyString, frequencyString);
+            Assert.Equal(sweep.Frequencies, frequencies);
+        }
+
+        [Fact]
         public void SetupXmlWrittenUnderACommaCultureHoldsDotDecimalsAndReadsBack()
         {
             var info = new SimSetupInfo<HFSSSimulationSettings> { Name = "h" };
@@ -217,7 +226,7 @@ namespace Melmedex.Prireza.Tests
                     FrequencyString = "Linear Step: 1GHz to 3GHz, step=1GHz",
                 };
                 sweep.Frequencies = SweepData.SetFrequencies(sweep.FrequencyString);
-                sweep.MatrixConvEntryList.Add(new MatrixConvEntry { Port1 = "P1", Port2 = "P2" });
+                sweep.MatrixConvEntryList.Add(new MatrixConvEntry { Port1 = "P1", Port2 = "P2", MagLimit = "0.01", PhaseLimit = "2deg" });
                 sweep.MatrixConvEntryList.Add(new MatrixConvEntry { Port1 = "P3", Port2 = "P4" });
                 sweep.ParallelHFSSRegionSimConfig.Add(new CHFSSRegionComputeResource { RegionID = 2, ComputeResourcePercentage = 40 });
                 info.SweepDataList.Add(sweep);
@@ -242,6 +251,7 @@ namespace Melmedex.Prireza.Tests
             SweepData sweep = Assert.Single(back.SweepDataList);
             Assert.Equal("0.01GHz", sweep.MinSolvedFreq);
             Assert.Equal(new[] { "P1", "P3" }, sweep.MatrixConvEntryList.Select(e => e.Port1));
+            Assert.Equal(new[] { "0.01", "2deg" }, new[] { sweep.MatrixConvEntryList[0].MagLimit, sweep.MatrixConvEntryList[0].PhaseLimit });
         }
 
         static void OutputVariables(SimulationSettings s)

@@ -26,16 +26,15 @@ namespace Melmedex.Prireza.SimSetupData.Data
         }
 
         /// <summary>
-        /// MagLimit and PhaseLimit are private, so from outside they stay null and are written as
-        /// empty elements.
+        /// MagLimit and PhaseLimit start null, which is written as an empty element.
         /// </summary>
-        private string MagLimit
+        public string MagLimit
         {
             get => m_MagLimit;
             set => m_MagLimit = value;
         }
 
-        private string PhaseLimit
+        public string PhaseLimit
         {
             get => m_PhaseLimit;
             set => m_PhaseLimit = value;

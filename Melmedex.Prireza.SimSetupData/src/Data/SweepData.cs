@@ -931,7 +931,7 @@ namespace Melmedex.Prireza.SimSetupData.Data
             }
             return tFrequencyString;
         }
-        public static void GetDefaultFrequencyData(string frequencyString, List<string> frequencies)
+        public static void GetDefaultFrequencyData(out string frequencyString, out List<string> frequencies)
         {
             // Initialize with default frequency setup
             frequencyString = "Linear Step: 0GHz to 20GHz, step=0.05GHz";

@@ -1329,10 +1329,12 @@ namespace Melmedex.Prireza.SimSetupData.Util
 					{
 						MatrixConvEntry entry;
 						// A fresh entry starts from MatrixConvEntry defaults, and missing ports
-						// keep them.
+						// and limits keep them.
 						entry = entry = new MatrixConvEntry();
 						entry.Port1 = XMLNodeToString(matrixConvEntryNode, "Port1", entry.Port1);
 						entry.Port2 = XMLNodeToString(matrixConvEntryNode, "Port2", entry.Port2);
+						entry.MagLimit = XMLNodeToString(matrixConvEntryNode, "MagLimit", entry.MagLimit);
+						entry.PhaseLimit = XMLNodeToString(matrixConvEntryNode, "PhaseLimit", entry.PhaseLimit);
 						matrixConvEntryList.Add(entry);
 					}
 				}
